@@ -1,0 +1,21 @@
+/*
+ * Starts the viewer on the first command-line argument, or else the first .dcm file in the current
+ * folder or its subfolders, and shows it in a bound main window.
+ */
+using System.IO;
+using System.Linq;
+using System.Windows;
+
+using DicomBrowser.ViewModels;
+
+namespace DicomBrowser
+{
+  public partial class App : Application
+  {
+    protected override void OnStartup(StartupEventArgs e)
+    {
+      var viewModel = new ViewerViewModel(e.Args.FirstOrDefault() ?? Directory.GetFiles(Directory.GetCurrentDirectory(), ViewerViewModel.DICOM_PATTERN, SearchOption.AllDirectories).FirstOrDefault());
+      new ViewerMainWindow { DataContext = viewModel }.Show();
+    }
+  }
+}

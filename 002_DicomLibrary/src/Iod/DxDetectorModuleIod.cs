@@ -1,0 +1,21 @@
+using Dicom;
+
+namespace DicomLibrary.Iod
+{
+    public class DxDetectorModuleIod : IodBase
+    {
+        public string ImagerPixelSpacing
+        {
+            get => Dataset.GetSingleValueOrDefault(DicomTag.ImagerPixelSpacing, string.Empty);
+            set => Dataset.AddOrUpdate(DicomTag.ImagerPixelSpacing, value);
+        }
+
+        public DxDetectorModuleIod()
+        {
+        }
+
+        public DxDetectorModuleIod(DicomDataset dataset) : base(dataset)
+        {
+        }
+    }
+}

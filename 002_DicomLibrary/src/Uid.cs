@@ -1,0 +1,9 @@
+namespace DicomLibrary
+{
+    using Dicom;
+
+    public class Uid
+    {
+        public static string DigitalXRayImageStorageForPresentation => DicomUID.DigitalXRayImageStorageForPresentation.UID;
+    }
+}

@@ -1,0 +1,8 @@
+using Autofac;
+
+namespace Lanviza.Common
+{
+    public class LanvizaModule : Module
+    {
+    }
+}

@@ -1,0 +1,157 @@
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using Microsoft.Data.Analysis;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Lanviza.Services
+{
+    public static class XlsxTableExtractor
+    {
+        public static IEnumerable<DataFrame> GetTables(string filePath)
+        {
+            using (SpreadsheetDocument spreadsheetDocument = SpreadsheetDocument.Open(filePath, false))
+            {
+                var tables = GetTables(spreadsheetDocument.WorkbookPart);
+                return tables.ToArray();
+            }
+        }
+
+        public static IEnumerable<DataFrame> GetTables(WorkbookPart workbook)
+        {
+            IEnumerable<WorksheetPart> worksheetParts =
+                workbook.WorksheetParts;
+            foreach (WorksheetPart worksheetPart in worksheetParts)
+            {
+                foreach (SheetData sheetData in worksheetPart.Worksheet.Elements<SheetData>())
+                {
+                    var table = GetTable(sheetData, workbook);
+                    if (table.Rows.Count != 0)
+                        yield return table;
+                }
+            }
+
+        }
+
+        private static string GetSharedString(Cell cell, WorkbookPart workbook)
+        {
+            int sharedStringIndex;
+            if ((cell.CellValue != null) && cell.CellValue.TryGetInt(out sharedStringIndex))
+            {
+                var sharedString = workbook.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().ElementAt(sharedStringIndex);
+                if (sharedString.Text != null)
+                    return sharedString.Text.Text;
+                else if (sharedString.InnerText != null)
+                    return sharedString.InnerText;
+                else if (sharedString.InnerXml != null)
+                    return sharedString.InnerXml;
+            }
+            return null;
+        }
+
+        private static IEnumerable<XlsxTableColumn> GetColumns(Row row, WorkbookPart workbook)
+        {
+            foreach (var cell in row.Elements<Cell>())
+            {
+                string value = null;
+                if (cell.DataType != null)
+                {
+                    if (cell.DataType.Value == CellValues.SharedString)
+                        value = GetSharedString(cell, workbook);
+                    else if (cell.DataType.Value == CellValues.String)
+                        value = cell.CellValue?.Text ?? cell.CellValue?.InnerText ?? null;
+                }
+                else
+                {
+                    value = cell.CellValue?.Text ?? cell.CellValue?.InnerText ?? null;
+                }
+
+                if (value != null && !string.IsNullOrWhiteSpace(value))
+                    yield return new XlsxTableColumn(value, cell.CellReference);
+            }
+        }
+
+        /// <summary>
+        /// Parses a simple excel sheet as a DataFrame.
+        /// </summary>
+        private static DataFrame GetTable(SheetData sheetData, WorkbookPart workbook)
+        {
+            var rows = sheetData.Elements<Row>();
+            if (rows.Count() < 2)
+                return new DataFrame();
+
+            // The first row is the header row,
+            // the other rows are data rows.
+            int dataRowCount = rows.Count() - 1;
+            var columns = GetColumns(rows.First(), workbook).ToArray();
+            var dataColumns = new Dictionary<string, DataFrameColumn>();
+            int rowIndex = 0;
+            foreach (var row in rows.Skip(1))
+            {
+                foreach (var cell in row.Elements<Cell>())
+                {
+                    var tableColumn = XlsxTableColumn.GetColumn(cell.CellReference);
+                    if (cell.DataType != null)
+                    {
+                        switch (cell.DataType.Value)
+                        {
+                            case CellValues.Number:
+                                if (!dataColumns.TryGetValue(tableColumn, out DataFrameColumn dataColumn))
+                                {
+                                    dataColumn = new DecimalDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
+                                    dataColumns.Add(tableColumn, dataColumn);
+                                }
+                                if (cell.CellValue != null && cell.CellValue.TryGetDecimal(out decimal v))
+                                    dataColumn[rowIndex] = v;
+                                else
+                                   continue;
+                                break;
+                            case CellValues.SharedString:
+                                if (!dataColumns.TryGetValue(tableColumn, out DataFrameColumn sharedStringColumn))
+                                {
+                                    sharedStringColumn = new StringDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
+                                    dataColumns.Add(tableColumn, sharedStringColumn);
+                                }
+                                sharedStringColumn[rowIndex] = GetSharedString(cell, workbook);
+                                break;
+                            case CellValues.String:
+                                if (!dataColumns.TryGetValue(tableColumn, out DataFrameColumn stringColumn))
+                                {
+                                    stringColumn = new StringDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
+                                    dataColumns.Add(tableColumn, stringColumn);
+                                }
+                                stringColumn[rowIndex] = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
+                                break;
+                            case CellValues.Date:
+                                if (!dataColumns.TryGetValue(tableColumn, out DataFrameColumn dateColumn))
+                                {
+                                    dateColumn = new DateTimeDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
+                                    dataColumns.Add(tableColumn, dateColumn);
+                                }
+                                if (cell.CellValue != null && cell.CellValue.TryGetDateTime(out var dt))
+                                    dateColumn[rowIndex] = dt;
+                                else
+                                    continue;
+
+                                break;
+                        }
+                    }
+                    else
+                    {
+                        if (!dataColumns.TryGetValue(tableColumn, out DataFrameColumn stringColumn))
+                        {
+                            stringColumn = new StringDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
+                            dataColumns.Add(tableColumn, stringColumn);
+                        }
+                        stringColumn[rowIndex] = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
+                    }
+                }
+                rowIndex++;
+            }
+
+            return new DataFrame(columns.Where(c => dataColumns.ContainsKey(c.Column)).Select(c => dataColumns[c.Column]));
+        }
+    }
+}
