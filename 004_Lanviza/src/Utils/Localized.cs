@@ -5,6 +5,7 @@
  */
 using GalaSoft.MvvmLight;
 using System;
+using System.Collections.Generic;
 
 namespace Lanviza.Utils
 {
@@ -30,6 +31,11 @@ namespace Lanviza.Utils
             // The exact type match excludes subclasses, so only a true Localized<T> reaches the
             // typed Equals overload.
             return obj.GetType() == typeof(Localized<T>) && Equals((Localized<T>)obj);
+        }
+
+        public bool Equals(Localized<T> other)
+        {
+            return other is not null && EqualityComparer<T>.Default.Equals(Value, other.Value);
         }
 
         public override int GetHashCode()

@@ -1,0 +1,8 @@
+namespace Lanviza.Common.Utils.Processing
+{
+    public enum ProcessingHardness
+    {
+        Soft,
+        Hard
+    }
+}
