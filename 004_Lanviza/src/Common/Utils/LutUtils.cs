@@ -62,7 +62,7 @@ namespace Lanviza.Common.Utils
             double sp = sx * slope / sy;
             double sc = sy / Math.Pow(sx, sp);
 
-            Parallel.ForEach(Partitioner.Create(0, imgMax), range =>
+            Parallel.ForEach(Partitioner.Create(0, imgMax + 1), range =>
             {
                 for (int i = range.Item1; i < range.Item2; i++)
                 {
