@@ -1,0 +1,8 @@
+namespace Lanviza.ImageProcessing
+{
+    public enum LutType
+    {
+        Linear,
+        Spline
+    }
+}
