@@ -1,0 +1,9 @@
+namespace Lanviza.Hardware
+{
+    public enum ConnectionState
+    {
+        Unknown,
+        Connected,
+        Disconnected
+    }
+}

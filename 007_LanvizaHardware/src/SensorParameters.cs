@@ -1,0 +1,6 @@
+namespace Lanviza.Hardware
+{
+    public class SensorParameters
+    {
+    }
+}

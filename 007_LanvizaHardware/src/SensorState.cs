@@ -1,0 +1,8 @@
+namespace Lanviza.Hardware
+{
+    public enum SensorState
+    {
+        Unknown,
+        Error
+    }
+}
