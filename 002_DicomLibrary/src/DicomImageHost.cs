@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Dicom;
 using Dicom.Imaging;
-using Dicom.Imaging.Render;
 using Lanviza.Common.Utils;
 using Lanviza.Core;
 

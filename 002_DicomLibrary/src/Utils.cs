@@ -2,6 +2,7 @@ namespace DicomLibrary
 {
     using System;
     using Dicom;
+    using Lanviza.Common.Utils;
 
     public static class Utils
     {
@@ -38,6 +39,39 @@ namespace DicomLibrary
             }
 
             return dataModified;
+        }
+
+        /// <summary>
+        ///     The display window of a raw grayscale image as fractions of the 16-bit range, and whether it is shown
+        ///     inverted (MONOCHROME1): the inverse of how the product writes WindowCenter and WindowWidth. Without a
+        ///     window the full range is used; a rendered (non-raw) image already has its window and polarity.
+        /// </summary>
+        public static (double high, double low, bool invert) GetLutParameters(DicomImageHost image)
+        {
+            if (!image.IsRawGrayscale())
+            {
+                return (1.0, 0.0, false);
+            }
+
+            var invert = image.Dataset.GetSingleValueOrDefault(DicomTag.PhotometricInterpretation, string.Empty) == "MONOCHROME1";
+            var center = image.Dataset.GetValueOrDefault<decimal?>(DicomTag.WindowCenter, 0, null);
+            var width = image.Dataset.GetValueOrDefault<decimal?>(DicomTag.WindowWidth, 0, null);
+            if (center == null || width == null)
+            {
+                return (1.0, 0.0, invert);
+            }
+
+            return ((double)((center.Value + width.Value / 2) / ushort.MaxValue), (double)((center.Value - width.Value / 2) / ushort.MaxValue), invert);
+        }
+
+        /// <summary>
+        ///     A linear LUT over the whole 16-bit range from level (lower fraction) up to window (upper fraction).
+        /// </summary>
+        public static ushort[] GenerateLinearLut(double window, double level, bool invert)
+        {
+            var lut = new ushort[65536];
+            LutUtils.LinearLut(lut, level, window, invert);
+            return lut;
         }
     }
 }

@@ -23,7 +23,6 @@ using System.Windows.Controls;
 using Lanviza.Common.Utils;
 using Lanviza.Utils;
 using Lanviza.Common;
-using Lanviza.Common.Win.Converters;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Lanviza.ImageProcessing;
@@ -153,15 +152,21 @@ namespace DicomBrowser.ViewModels
 
               this.Image = image.ToBitmapSource();
               this.DicomImage = image;
-              // The image supplies its own range and inversion; _invert is written through the
-              // field so the Invert setter does not build a table and schedule processing, leaving
-              // LevelWindow to build the table once.
+              // The image supplies its own range and inversion; a change of inversion rebuilds the
+              // table through the Invert setter, since LevelWindow returns early when the range is
+              // unchanged.
               var (high, low, invert) = Utils.GetLutParameters(image);
-              _invert = invert;
+              this.Invert = invert;
               this.LevelWindow = (low, high);
 
               Message = null;
-            });
+            }).ContinueWith(task =>
+            {
+              // A file that fails to decode is reported like the errors caught below.
+              Message = "Error loading image " + value + ": " + task.Exception.InnerException.Message;
+              this.Image = null;
+              this.DicomImage = null;
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
           }
           catch (Exception ex)
