@@ -50,6 +50,8 @@ namespace Lanviza.Services.Reports
 				case PageFormat.A4Landscape:
 					section.PageSetup.PageFormat = MigraDoc.DocumentObjectModel.PageFormat.A4;
 					section.PageSetup.Orientation = Orientation.Landscape;
+					// MigraDoc 6.2 takes PageWidth as the actual width: turn the cloned portrait size.
+					(section.PageSetup.PageWidth, section.PageSetup.PageHeight) = (section.PageSetup.PageHeight, section.PageSetup.PageWidth);
 					break;
 			}
 
@@ -336,15 +338,11 @@ namespace Lanviza.Services.Reports
 
 		public static Unit GetWidth(PageSetup layout)
 			=> 
-				layout.Orientation == Orientation.Portrait ?
 					// note: making these floats avoids rounding
-					(Unit)((float)layout.PageWidth - (float)layout.LeftMargin - (float)layout.RightMargin) :
-					(Unit)((float)layout.PageHeight - (float)layout.TopMargin - (float)layout.BottomMargin);
+					(Unit)((float)layout.PageWidth - (float)layout.LeftMargin - (float)layout.RightMargin);
 
 		public static Unit GetHeight(PageSetup layout)
 			=> 
-				layout.Orientation == Orientation.Portrait ? 
-					(Unit)((float)layout.PageHeight - (float)layout.TopMargin - (float)layout.BottomMargin) : 
-					(Unit)((float)layout.PageWidth - (float)layout.LeftMargin - (float)layout.RightMargin);
+					(Unit)((float)layout.PageHeight - (float)layout.TopMargin - (float)layout.BottomMargin);
 	}
 }

@@ -1,0 +1,6 @@
+namespace Lanviza.Services.Reports
+{
+    public interface IXlsxGenerator : IReportGenerator
+    {
+    }
+}

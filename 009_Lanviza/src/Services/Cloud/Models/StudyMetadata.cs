@@ -1,0 +1,7 @@
+namespace Lanviza.Services.Cloud.Models
+{
+    public class StudyMetadata
+    {
+        public string DicomPath { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanviza.Services.Reports
+{
+    public enum VerticalAlignment
+    {
+        Top,
+        Center,
+        Bottom
+    }
+}
