@@ -4,7 +4,6 @@ using Lanviza.Config;
 using Lanviza.Services.Config;
 using System;
 
-using Lanviza.Services.Utils;
 using System.Linq;
 
 namespace Lanviza.Services
@@ -27,14 +26,15 @@ namespace Lanviza.Services
                                                    table.GetValues(bodyPartColumn),
                                                    table.GetValues(viewsColumn)))
             {
-                if (code is null)
+                // A CSV table gives blank cells as empty strings, an XLSX table as null.
+                if (string.IsNullOrWhiteSpace(code))
                 {
                     continue;
                 }
 
                 var bodyModels = FindKnownBodyPartAndViews(bodyParts, views, knownBodyParts);
 
-                yield return new ProcedureCode(code.Trim(), description?.Trim() ?? code, bodyModels);
+                yield return new ProcedureCode(code.Trim(), string.IsNullOrWhiteSpace(description) ? code : description.Trim(), bodyModels);
             }
         }
 

@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+
+namespace Lanviza.Config
+{
+  public interface IConfig<T>
+  {
+    T Get();
+  }
+
+  public interface IConfigRepository<T> : IConfig<T>
+  {
+    Task Save(T config);
+  }
+}
