@@ -1,0 +1,22 @@
+using System;
+using System.Threading.Tasks;
+using Lanviza.Common.Utils;
+using Xunit;
+
+namespace Lanviza.Tests.LanvizaCommon
+{
+    public class RetryTests
+    {
+        [Fact]
+        public async Task RetryStopsAtTheFirstSuccessAndGivesUpAfterTheRetries()
+        {
+            int calls = 0;
+            await MiscUtils.Retry(() => Task.FromResult(++calls == 3), 5, TimeSpan.FromMilliseconds(1));
+            Assert.Equal(3, calls);
+
+            calls = 0;
+            await MiscUtils.Retry(() => Task.FromResult(++calls < 0), 2, TimeSpan.FromMilliseconds(1));
+            Assert.Equal(3, calls);
+        }
+    }
+}
