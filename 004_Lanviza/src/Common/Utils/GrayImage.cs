@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 
 namespace Lanviza.Common.Utils
 {
@@ -10,14 +9,10 @@ namespace Lanviza.Common.Utils
     {
         public GrayImage(FrozenBitmapSource bitmap)
         {
-            BitmapSource source = bitmap;
-            if (source.Format != PixelFormats.Gray16)
-                source = new FormatConvertedBitmap(source, PixelFormats.Gray16, null, 0);
-
-            Width = source.PixelWidth;
-            Height = source.PixelHeight;
-            Pixels = new ushort[Width * Height];
-            source.CopyPixels(Pixels, Width * 2, 0);
+            (var width, var height, var pixels) = ImageUtils.CopyImageToBuffer(bitmap);
+            Width = width;
+            Height = height;
+            Pixels = pixels;
         }
 
         public GrayImage(ushort[] pixels, int width, int height)
