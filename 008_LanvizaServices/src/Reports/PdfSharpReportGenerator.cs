@@ -343,6 +343,7 @@ namespace Lanviza.Services.Reports
 
 		public static Unit GetHeight(PageSetup layout)
 			=> 
-					(Unit)((float)layout.PageHeight - (float)layout.TopMargin - (float)layout.BottomMargin);
+					// a hundredth of a point is kept back: MigraDoc rounds each row height to a float, and rows adding up to the full height can pass the page
+					(Unit)((float)layout.PageHeight - (float)layout.TopMargin - (float)layout.BottomMargin - 0.01f);
 	}
 }

@@ -92,6 +92,15 @@ namespace Lanviza.Tests.LanvizaServices
         }
 
         [Fact]
+        public void AGridFillingALandscapePageStaysOnIt()
+        {
+            var grid = new Grid(new Rows((1, LengthType.Auto), (1, LengthType.Auto)), new Columns((1, LengthType.Auto)),
+                (0, 0, new Paragraph("top")), (1, 0, new Paragraph("bottom")));
+
+            Assert.Equal(1, PdfSharpReportGenerator.Render(new Page(PageFormat.A4Landscape, grid)).PageCount);
+        }
+
+        [Fact]
         public void LengthsSizeFixedAndFactorFirstAndShareTheRestByAuto()
         {
             var lengths = PdfSharpReportGenerator.ComputeLengths(20,
