@@ -21,6 +21,9 @@ namespace Lanviza.Common.Extensions
         public static void Subscribe(UIElement element)
         {
             element.IsManipulationEnabled = true;
+            // The manipulation is measured in the element's logical parent (such as the ScrollViewer
+            // that zooms and scrolls it), whose coordinates stay put while the element moves.
+            element.ManipulationStarting += (s, e) => e.ManipulationContainer = (IInputElement)LogicalTreeHelper.GetParent(element);
             element.MouseDown += OnMouseDown;
             element.MouseMove += OnMouseMove;
             element.MouseUp += OnMouseUp;
