@@ -14,7 +14,7 @@ namespace DicomBrowser
   {
     protected override void OnStartup(StartupEventArgs e)
     {
-      var viewModel = new ViewerViewModel(e.Args.FirstOrDefault() ?? Directory.GetFiles(Directory.GetCurrentDirectory(), ViewerViewModel.DICOM_PATTERN, SearchOption.AllDirectories).FirstOrDefault());
+      var viewModel = new ViewerViewModel(e.Args.FirstOrDefault() ?? ViewerViewModel.FindDicomFiles(Directory.GetCurrentDirectory()).FirstOrDefault());
       new ViewerMainWindow { DataContext = viewModel }.Show();
     }
   }

@@ -58,18 +58,39 @@ namespace DicomBrowser.ViewModels
 
         this.PatientViewModel = new PatientViewModel();
         this.ImageViewModel = new ImageViewModel();
+        // The full-range table is set before the Folder and File setters start loading, so it
+        // cannot overwrite the range a loaded image has already set.
+        (_window, _level, LUT) = GenerateLut(1.0, 0.0, Invert);
         // A full path is needed because File looks the name up in _files, whose entries are built
         // from the full folder path.
         fileName = Path.GetFullPath(fileName);
         this.Folder = Path.GetDirectoryName(fileName);
         // Subfolders are included, so stepping moves through every scan below the folder, in the
         // order GetFiles returns them.
-        this._files = Directory.GetFiles(this.Folder, DICOM_PATTERN, System.IO.SearchOption.AllDirectories).ToList();
+        this._files = FindDicomFiles(this.Folder);
         this.FilesCount = this._files.Count;
         this.File = fileName;
-
-        (_window, _level, LUT) = GenerateLut(1.0, 0.0, Invert);
       }
+    }
+
+    /// <summary>
+    /// Every .dcm path under the folder, subfolders included, in the order GetFiles with
+    /// AllDirectories gives them; a subfolder that can't be read is skipped instead of failing the
+    /// whole search.
+    /// </summary>
+    public static List<string> FindDicomFiles(string folder)
+    {
+      var files = new List<string>();
+      try
+      {
+        files.AddRange(Directory.GetFiles(folder, DICOM_PATTERN));
+        foreach (var subfolder in Directory.GetDirectories(folder))
+          files.AddRange(FindDicomFiles(subfolder));
+      }
+      catch (UnauthorizedAccessException)
+      {
+      }
+      return files;
     }
 
     public ImageViewModel ImageViewModel
@@ -92,7 +113,7 @@ namespace DicomBrowser.ViewModels
         Set(ref _folder, value);
         // Choosing a folder also selects its first scan, searched recursively; with none, File
         // receives null and clears the view.
-        this.File = Directory.GetFiles(value, DICOM_PATTERN, System.IO.SearchOption.AllDirectories).FirstOrDefault();
+        this.File = FindDicomFiles(value).FirstOrDefault();
 
       }
     }
@@ -128,6 +149,9 @@ namespace DicomBrowser.ViewModels
           value = null;
         }
 
+        // A load task whose file is no longer the latest one asked for shows nothing.
+        _loadingFile = value;
+
         if (value != null)
         {
           try
@@ -149,6 +173,7 @@ namespace DicomBrowser.ViewModels
             {
               Message = "Loading ...";
               var image = new DicomImageHost(value);
+              if (value != _loadingFile) return;
 
               this.Image = image.ToBitmapSource();
               this.DicomImage = image;
@@ -163,6 +188,7 @@ namespace DicomBrowser.ViewModels
             }).ContinueWith(task =>
             {
               // A file that fails to decode is reported like the errors caught below.
+              if (value != _loadingFile) return;
               Message = "Error loading image " + value + ": " + task.Exception.InnerException.Message;
               this.Image = null;
               this.DicomImage = null;
@@ -324,7 +350,7 @@ namespace DicomBrowser.ViewModels
     void ReflectHorizontally()
     {
       // Matrix is a struct, so it is copied, changed and assigned back; Scale appends the mirror
-      // after the current transform.
+      // after the current transform, so it acts on the image as shown.
       var transform = this.RotationAndReflection;
       transform.Scale(-1.0, 1.0);
       this.RotationAndReflection = transform;
@@ -340,16 +366,16 @@ namespace DicomBrowser.ViewModels
     void RotateLeft()
     {
       var transform = this.RotationAndReflection;
-      // RotatePrepend applies the quarter turn before the existing transform, while the
-      // reflections append theirs.
-      transform.RotatePrepend(-90.0);
+      // Rotate appends the quarter turn after the existing transform, as the reflections do, so
+      // it turns the image as shown even after a reflection.
+      transform.Rotate(-90.0);
       this.RotationAndReflection = transform;
       TransformImage(transform);
     }
     void RotateRight()
     {
       var transform = this.RotationAndReflection;
-      transform.RotatePrepend(90.0);
+      transform.Rotate(90.0);
       this.RotationAndReflection = transform;
       TransformImage(transform);
     }
@@ -465,6 +491,7 @@ namespace DicomBrowser.ViewModels
 
     private DicomImageHost _dicomImage = null;
     private string _file;
+    private volatile string _loadingFile;
     private string _fileName = null;
     /// <summary>
     /// One-based position of the current file in _files, zero before any file is shown.

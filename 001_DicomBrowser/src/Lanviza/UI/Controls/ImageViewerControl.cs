@@ -67,7 +67,7 @@ namespace Lanviza.UI.Controls
 
         /// <summary>
         /// Multiplier on top of the fit-to-view zoom; 1 means the whole image fits, and SetZoom
-        /// never lets it go below 1.
+        /// never lets it go below 1 unless MaxZoom is below the fit zoom itself.
         /// </summary>
         public double RelativeZoom { get; private set; } = 1;
 
@@ -286,15 +286,15 @@ namespace Lanviza.UI.Controls
             if (newZoom < 1)
                 newZoom = 1;
 
-            // RelativeZoom is stored before the MaxZoom cap below, so it can be larger than the
-            // factor actually applied.
-            RelativeZoom = newZoom;
-
             var allowableZoom = Math.Min(ActualWidth / ImageWidth, ActualHeight / ImageHeight);
             // Caps the absolute zoom at MaxZoom, e.g. fit 0.8 with MaxZoom 5 limits the multiplier
             // to 6.25.
             if (allowableZoom * newZoom > MaxZoom)
                 newZoom = MaxZoom / allowableZoom;
+
+            // RelativeZoom is stored after the MaxZoom cap, so it is the factor actually applied
+            // and the next zoom step or refit starts from it.
+            RelativeZoom = newZoom;
 
             var zoom = allowableZoom * newZoom; // extent zoom
 
