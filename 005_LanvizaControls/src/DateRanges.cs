@@ -1,10 +1,10 @@
 /*
  * Keeps a From/To date pair in step with a set of preset flags: current and last month, current
  * and last quarter, current year, and an optional whole period. Writing a flag as true fills From
- * and To from that preset. Any change to From or To runs UpdateRange, which compares the dates
- * with each preset in a fixed order and raises the first flag that matches, or clears every flag
- * when none does. Because each of these writes re-enters the other path, a selection makes a short
- * round trip before it settles, and the methods below rely on that.
+ * and To from that preset. Any change to From or To runs UpdateRange, which clears every flag,
+ * compares the dates with each preset in a fixed order and raises the first flag that matches.
+ * Because each of these writes re-enters the other path, a selection makes a short round trip
+ * before it settles, and the methods below rely on that.
  */
 using System;
 using System.Windows;
@@ -313,8 +313,12 @@ namespace Lanviza.Controls
 
             (DateTime From, DateTime To) range = (from.Value.Date, to.Value.Date);
 
-            // Checks run in this order and stop at the first match. Only the matched flag is
-            // written; the other flags keep whatever value they had. Presets are checked before
+            // Every flag is cleared first, so a flag raised for the old range does not stay true
+            // beside the new one; a flag that matches again is raised anew, and its preset then
+            // writes the same dates again.
+            DeselectAllPeriods();
+
+            // Checks run in this order and stop at the first match. Presets are checked before
             // AllPeriod, so when AllPeriod covers the same dates as, for example, the current
             // year, IsYearSelected is the one raised.
             if (range == DateTimeUtils.CurrentQuarter())
@@ -358,8 +362,7 @@ namespace Lanviza.Controls
                 }
             }
 
-            // No preset matches, as with a hand-picked range, so every flag is cleared.
-            DeselectAllPeriods();
+            // No preset matches, as with a hand-picked range, so every flag stays cleared.
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Lanviza.Controls
         #region Events
         private void SelectFolderClick(object sender, RoutedEventArgs e)
         {
-            var dialog = new WinForms.FolderBrowserDialog
+            using var dialog = new WinForms.FolderBrowserDialog
             {
                 Description = "Select output folder",
                 ShowNewFolderButton = true,

@@ -52,17 +52,19 @@ namespace Lanviza.Controls
             using (var ctx = geometry.Open())
             {
                 var (ymin, ymax) = points.Select(p => p.Y).MinMax();
+                // A flat line gets a range around its value, drawing it across the middle; at zero,
+                // where a tenth of the value is nothing, the range is -1 to 1.
                 if (ymin == ymax)
                 {
-                    var ymin1 = ymin * 0.9;
-                    ymax = ymin * 1.1;
+                    var ymin1 = ymin == 0 ? -1 : ymin * 0.9;
+                    ymax = ymin == 0 ? 1 : ymin * 1.1;
                     ymin = ymin1;
                 }
                 var (xmin, xmax) = points.Select(p => p.X).MinMax();
                 if (xmin == xmax)
                 {
-                    var xmin1 = xmin * 0.9;
-                    xmax = xmin * 1.1;
+                    var xmin1 = xmin == 0 ? -1 : xmin * 0.9;
+                    xmax = xmin == 0 ? 1 : xmin * 1.1;
                     xmin = xmin1;
                 }
 

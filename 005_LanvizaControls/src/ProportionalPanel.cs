@@ -85,6 +85,8 @@ namespace Lanviza.Controls
             var horizontalOffset = origin.X * ActualWidth;
             var verticalOffset = origin.Y * ActualHeight;
             ArrangeElement(element, new Size(ActualWidth, ActualHeight), horizontalOffset, verticalOffset);
+            // Handled, so an outer ProportionalPanel does not arrange this panel's child as well.
+            e.Handled = true;
         }
     }
 }

@@ -5,7 +5,8 @@
  * the item elements it made last time, swaps the header or footer for its "single" variant when
  * the strip's shape changes, and recreates every item element. The private StripSetup records what
  * is in the panel now, so the next update knows which children to remove and at which index. The
- * panel is picked up only in OnApplyTemplate, and any update before that does nothing.
+ * panel is picked up only in OnApplyTemplate, which builds the current items into it; any update
+ * before that does nothing.
  */
 using System.Collections;
 using System.Collections.Specialized;
@@ -142,10 +143,11 @@ namespace Lanviza.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            // The as-cast leaves null when the named part is missing or is not a Panel. Items
-            // assigned before this point are not shown until the next Items change or collection
-            // event, because UpdateItems is not called here.
+            // The as-cast leaves null when the named part is missing or is not a Panel. The new
+            // panel is empty, so the setup starts over and the current Items are built into it.
             _panel = GetTemplateChild(ITEMS_HOST) as Panel;
+            _setup = default;
+            UpdateItems(Items);
         }
 
         private static void OnItemsChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
@@ -309,7 +311,9 @@ namespace Lanviza.Controls
                 var itemTemplate = newSetup.HasHeader
                     ? (singleItem ? lastItemTemplate : middleItemTemplate)
                     : (singleItem ? singleItemTemplate : firstItemTemplate);
-                var firstItem = (FrameworkElement)itemTemplate.LoadContent();
+                // An item whose template is unset gets an empty element, so the panel still holds
+                // one element per item.
+                var firstItem = (FrameworkElement)itemTemplate?.LoadContent() ?? new FrameworkElement();
                 // Each generated element gets its data item as DataContext, so the template's
                 // bindings resolve against that item.
                 firstItem.DataContext = itemsArray[0];
@@ -321,7 +325,7 @@ namespace Lanviza.Controls
                 // middle items and index 3 is handled below.
                 for (var i = 1; i < newSetup.ItemsCount - 1; i++)
                 {
-                    var itemContent = (FrameworkElement)middleItemTemplate.LoadContent();
+                    var itemContent = (FrameworkElement)middleItemTemplate?.LoadContent() ?? new FrameworkElement();
                     itemContent.DataContext = itemsArray[i];
                     children.Insert(index++, (UIElement)itemContent);
                 }
@@ -329,7 +333,7 @@ namespace Lanviza.Controls
                 {
                     // When a footer follows, the last item uses the middle template, because the
                     // footer closes the strip.
-                    var lastItemContent = (FrameworkElement)(newSetup.HasFooter ? middleItemTemplate : lastItemTemplate).LoadContent();
+                    var lastItemContent = (FrameworkElement)(newSetup.HasFooter ? middleItemTemplate : lastItemTemplate)?.LoadContent() ?? new FrameworkElement();
                     lastItemContent.DataContext = itemsArray[newSetup.ItemsCount - 1];
                     children.Insert(index, (UIElement)lastItemContent);
                 }

@@ -185,14 +185,20 @@ namespace Lanviza.Controls
                     if (IsItemsHost)
                     {
                         // Children generated for an ItemsControl are moved through its
-                        // ItemsSource, and only when that source is a writable IList; otherwise
-                        // nothing moves. For example, dragging index 0 to 2 in [A, B, C] removes A
-                        // to give [B, C], then inserts it at 2 to give [B, C, A].
-                        if (FindItemsControl(this).ItemsSource is IList items && !items.IsReadOnly)
+                        // ItemsSource, and only when that source is a writable IList of variable
+                        // size; otherwise nothing moves, and a new arrange puts the dragged child
+                        // and the swapped neighbours back in their slots. For example, dragging
+                        // index 0 to 2 in [A, B, C] removes A to give [B, C], then inserts it at 2
+                        // to give [B, C, A].
+                        if (FindItemsControl(this).ItemsSource is IList items && !items.IsReadOnly && !items.IsFixedSize)
                         {
                             var item = _element.DataContext;
                             items.RemoveAt(_index);
                             items.Insert(_newIndex, item);
+                        }
+                        else
+                        {
+                            InvalidateArrange();
                         }
                     }
                     else
