@@ -17,14 +17,14 @@ namespace DicomLibrary
                 throw new ArgumentNullException(nameof(dataset));
             }
 
-            var dataModified = true;
+            var dataModified = false;
 
             if (dataset.TryGetSequence(DicomTag.VOILUTSequence, out var sequence))
             {
                 if (sequence.Items.Count == 0)
                 {
                     dataset.Remove(DicomTag.VOILUTSequence);
-                    dataModified = false;
+                    dataModified = true;
                 }
             }
 
@@ -34,7 +34,7 @@ namespace DicomLibrary
                 {
                     dataset.Remove(DicomTag.Rows);
                     dataset.Add(DicomTag.Rows, rows[0]);
-                    dataModified = false;
+                    dataModified = true;
                 }
             }
 

@@ -100,12 +100,12 @@ namespace Lanviza.Tests.DicomLibrary
             try
             {
                 var dataset = DicomFile.Open(path).Dataset;
-                Assert.False(dataset.EnsureDicomConventions());
+                Assert.True(dataset.EnsureDicomConventions());
                 Assert.False(dataset.Contains(DicomTag.VOILUTSequence));
                 Assert.True(dataset.TryGetValues<ushort>(DicomTag.Rows, out var rows));
                 Assert.Equal(new ushort[] { 512 }, rows);
 
-                Assert.True(DicomFile.Open(plain).Dataset.EnsureDicomConventions());
+                Assert.False(DicomFile.Open(plain).Dataset.EnsureDicomConventions());
                 Assert.Throws<ArgumentNullException>(() => LibraryUtils.EnsureDicomConventions(null));
             }
             finally
