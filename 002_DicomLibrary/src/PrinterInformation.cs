@@ -8,16 +8,16 @@ namespace DicomLibrary
         private readonly DicomDataset _dataset;
         public void SetEmptyTags()
         {
-            _dataset.Add(DicomTag.PrinterStatus, string.Empty);
-            _dataset.Add(DicomTag.PrinterStatusInfo, string.Empty);
-            _dataset.Add(DicomTag.PrinterName, string.Empty);
-            _dataset.Add(DicomTag.Manufacturer, string.Empty);
-            _dataset.Add(DicomTag.ManufacturerModelName, string.Empty);
-            _dataset.Add(DicomTag.DeviceSerialNumber, string.Empty);
-            _dataset.Add(DicomTag.SoftwareVersions, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.PrinterStatus, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.PrinterStatusInfo, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.PrinterName, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.Manufacturer, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.ManufacturerModelName, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.DeviceSerialNumber, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.SoftwareVersions, string.Empty);
 
-            _dataset.Add(DicomTag.DateOfLastCalibration, string.Empty);
-            _dataset.Add(DicomTag.TimeOfLastCalibration, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.DateOfLastCalibration, string.Empty);
+            _dataset.AddOrUpdate(DicomTag.TimeOfLastCalibration, string.Empty);
         }
 
         public PrinterInformation()
@@ -33,38 +33,38 @@ namespace DicomLibrary
         public string PrinterStatus
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.PrinterStatus, string.Empty); }
-            set { _dataset.Add(DicomTag.PrinterStatus, value); }
+            set { _dataset.AddOrUpdate(DicomTag.PrinterStatus, value); }
         }
 
         public string PrinterStatusInfo
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.PrinterStatusInfo, string.Empty); }
-            set { _dataset.Add(DicomTag.PrinterStatusInfo, value); }
+            set { _dataset.AddOrUpdate(DicomTag.PrinterStatusInfo, value); }
         }
         public string PrinterName
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.PrinterName, string.Empty); }
-            set { _dataset.Add(DicomTag.PrinterName, value); }
+            set { _dataset.AddOrUpdate(DicomTag.PrinterName, value); }
         }
         public string Manufacturer
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.Manufacturer, string.Empty); }
-            set { _dataset.Add(DicomTag.Manufacturer, value); }
+            set { _dataset.AddOrUpdate(DicomTag.Manufacturer, value); }
         }
         public string ManufacturerModelName
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.ManufacturerModelName, string.Empty); }
-            set { _dataset.Add(DicomTag.ManufacturerModelName, value); }
+            set { _dataset.AddOrUpdate(DicomTag.ManufacturerModelName, value); }
         }
         public string DeviceSerialNumber
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.DeviceSerialNumber, string.Empty); }
-            set { _dataset.Add(DicomTag.DeviceSerialNumber, value); }
+            set { _dataset.AddOrUpdate(DicomTag.DeviceSerialNumber, value); }
         }
         public string SoftwareVersions
         {
             get { return _dataset.GetSingleValueOrDefault<string>(DicomTag.SoftwareVersions, string.Empty); }
-            set { _dataset.Add(DicomTag.SoftwareVersions, value); }
+            set { _dataset.AddOrUpdate(DicomTag.SoftwareVersions, value); }
         }
 
         public DateTime DateTimeOfLastCalibration
@@ -72,8 +72,8 @@ namespace DicomLibrary
             get { return _dataset.GetDateTime(DicomTag.DateOfLastCalibration, DicomTag.TimeOfLastCalibration); }
             set
             {
-                _dataset.Add(DicomTag.DateOfLastCalibration, value);
-                _dataset.Add(DicomTag.TimeOfLastCalibration, value);
+                _dataset.AddOrUpdate(DicomTag.DateOfLastCalibration, value);
+                _dataset.AddOrUpdate(DicomTag.TimeOfLastCalibration, value);
             }
         }
     }

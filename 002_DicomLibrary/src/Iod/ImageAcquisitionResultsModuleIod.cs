@@ -15,26 +15,26 @@ namespace DicomLibrary.Iod
         public string Modality
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.Modality, string.Empty);
-            set => Dataset.Add(DicomTag.Modality, value);
+            set => Dataset.AddOrUpdate(DicomTag.Modality, value);
         }
 
         public string StudyID
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.StudyID, string.Empty);
-            set => Dataset.Add(DicomTag.StudyID, value);
+            set => Dataset.AddOrUpdate(DicomTag.StudyID, value);
         }
 
         public PerformedSeriesSequenceMacro PerformedSeriesSequence
         {
             get => new PerformedSeriesSequenceMacro(Dataset);
-            set => Dataset.Add(value.Sequence);
+            set => Dataset.AddOrUpdate(value.Sequence);
         }
 
 
         public PerformedProtocolCodeSequenceMacro PerformedProtocolCodeSequence
         {
             get => new PerformedProtocolCodeSequenceMacro(Dataset);
-            set => Dataset.Add(value.Sequence);
+            set => Dataset.AddOrUpdate(value.Sequence);
         }
 
     }

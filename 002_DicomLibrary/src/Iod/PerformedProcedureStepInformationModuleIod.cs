@@ -18,19 +18,19 @@ namespace DicomLibrary.Iod
         public string PerformedStationAETitle
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedStationAETitle, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedStationAETitle, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedStationAETitle, value);
         }
 
         public string PerformedStationName
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedStationName, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedStationName, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedStationName, value);
         }
 
         public string PerformedLocation
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedLocation, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedLocation, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedLocation, value);
         }
 
         public DateTime PerformedProcedureStepStartDateTime
@@ -38,8 +38,8 @@ namespace DicomLibrary.Iod
             get => Dataset.GetDateTime(DicomTag.PerformedProcedureStepStartDate, DicomTag.PerformedProcedureStepStartTime);
             set
             {
-                Dataset.Add(DicomTag.PerformedProcedureStepStartDate, value);
-                Dataset.Add(DicomTag.PerformedProcedureStepStartTime, value);
+                Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepStartDate, value);
+                Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepStartTime, value);
             }
         }
 
@@ -48,39 +48,39 @@ namespace DicomLibrary.Iod
             get => Dataset.GetDateTime(DicomTag.PerformedProcedureStepEndDate, DicomTag.PerformedProcedureStepEndTime);
             set
             {
-                Dataset.Add(DicomTag.PerformedProcedureStepEndDate, value);
-                Dataset.Add(DicomTag.PerformedProcedureStepEndTime, value);
+                Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepEndDate, value);
+                Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepEndTime, value);
             }
         }
 
         public string PerformedProcedureStepStatus
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedProcedureStepStatus, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedProcedureStepStatus, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepStatus, value);
         }
 
         public string PerformedProcedureStepID
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedProcedureStepID, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedProcedureStepID, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepID, value);
         }
 
         public string PerformedProcedureStepDescription
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedProcedureStepDescription, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedProcedureStepDescription, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedProcedureStepDescription, value);
         }
 
         public string PerformedProcedureTypeDescription
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PerformedProcedureTypeDescription, string.Empty);
-            set => Dataset.Add(DicomTag.PerformedProcedureTypeDescription, value);
+            set => Dataset.AddOrUpdate(DicomTag.PerformedProcedureTypeDescription, value);
         }
 
         public ProcedureCodeSequenceMacro ProcedureCodeSequence
         {
             get => new ProcedureCodeSequenceMacro(Dataset);
-            set => Dataset.Add(value.Sequence);
+            set => Dataset.AddOrUpdate(value.Sequence);
         }
     }
 }

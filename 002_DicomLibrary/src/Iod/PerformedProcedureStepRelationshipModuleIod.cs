@@ -18,13 +18,13 @@ namespace DicomLibrary.Iod
         public string PatientName
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PatientName, string.Empty);
-            set => Dataset.Add(DicomTag.PatientName, value);
+            set => Dataset.AddOrUpdate(DicomTag.PatientName, value);
         }
 
         public string PatientID
         {
             get => Dataset.GetSingleValueOrDefault(DicomTag.PatientID, string.Empty);
-            set => Dataset.Add(DicomTag.PatientID, value);
+            set => Dataset.AddOrUpdate(DicomTag.PatientID, value);
         }
 
         public DateTime PatientsBirthDateTime
@@ -32,8 +32,8 @@ namespace DicomLibrary.Iod
             get => Dataset.GetDateTime(DicomTag.PatientBirthDate, DicomTag.PatientBirthTime);
             set
             {
-                Dataset.Add(DicomTag.PatientBirthDate, value);
-                Dataset.Add(DicomTag.PatientBirthTime, value);
+                Dataset.AddOrUpdate(DicomTag.PatientBirthDate, value);
+                Dataset.AddOrUpdate(DicomTag.PatientBirthTime, value);
             }
         }
 
@@ -46,13 +46,13 @@ namespace DicomLibrary.Iod
         public ScheduledStepAttributesSequenceMacro ScheduledStepAttributesSequence
         {
             get => new ScheduledStepAttributesSequenceMacro(Dataset);
-            set => Dataset.Add(value.Sequence);
+            set => Dataset.AddOrUpdate(value.Sequence);
         }
 
         public ReferencedPatientSequenceMacro ReferencedPatientSequence
         {
             get => new ReferencedPatientSequenceMacro(Dataset);
-            set => Dataset.Add(value.Sequence);
+            set => Dataset.AddOrUpdate(value.Sequence);
         }
     }
 }

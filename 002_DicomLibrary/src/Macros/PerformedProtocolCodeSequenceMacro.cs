@@ -22,25 +22,25 @@ namespace DicomLibrary.Macros
         public string CodeValue
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.CodeValue, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.CodeValue, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.CodeValue, value);
         }
 
         public string CodingSchemeDesignator
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.CodingSchemeDesignator, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.CodingSchemeDesignator, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.CodingSchemeDesignator, value);
         }
 
         public string CodingSchemeVersion
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.CodingSchemeVersion, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.CodingSchemeVersion, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.CodingSchemeVersion, value);
         }
 
         public string CodeMeaning
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.CodeMeaning, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.CodeMeaning, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.CodeMeaning, value);
         }
     }
 }

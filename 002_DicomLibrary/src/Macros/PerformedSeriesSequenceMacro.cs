@@ -55,50 +55,50 @@ namespace DicomLibrary.Macros
         public string RetrieveAETitle
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.RetrieveAETitle, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.RetrieveAETitle, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.RetrieveAETitle, value);
         }
 
         public string SeriesDescription
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.SeriesDescription, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.SeriesDescription, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.SeriesDescription, value);
         }
 
         public string PerformingPhysicianName
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.PerformingPhysicianName, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.PerformingPhysicianName, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.PerformingPhysicianName, value);
         }
 
         public string OperatorsName
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.OperatorsName, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.OperatorsName, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.OperatorsName, value);
         }
 
         public string ProtocolName
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.ProtocolName, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.ProtocolName, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.ProtocolName, value);
         }
 
         public string SeriesInstanceUID
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.SeriesInstanceUID, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.SeriesInstanceUID, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.SeriesInstanceUID, value);
         }
 
         public ReferencedImageSequenceMacro ReferencedImageSequence
         {
             get => new ReferencedImageSequenceMacro(this.Sequence.Items[0]);
-            set => this.Sequence.Items[0].Add(value.Sequence);
+            set => this.Sequence.Items[0].AddOrUpdate(value.Sequence);
         }
 
         public ReferencedNonImageCompositeSopInstanceSequenceMacro
             ReferencedNonImageCompositeSopInstanceSequence
         {
             get => new ReferencedNonImageCompositeSopInstanceSequenceMacro(this.Sequence.Items[0]);
-            set => this.Sequence.Items[0].Add(value.Sequence);
+            set => this.Sequence.Items[0].AddOrUpdate(value.Sequence);
         }
     }
 }

@@ -33,13 +33,13 @@ namespace DicomLibrary.Macros
         public string ReferencedSOPClassUID
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.ReferencedSOPClassUID, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.ReferencedSOPClassUID, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.ReferencedSOPClassUID, value);
         }
 
         public string ReferencedSOPInstanceUID
         {
             get => this.Sequence.Items[0].GetSingleValueOrDefault(DicomTag.ReferencedSOPInstanceUID, string.Empty);
-            set => this.Sequence.Items[0].Add(DicomTag.ReferencedSOPInstanceUID, value);
+            set => this.Sequence.Items[0].AddOrUpdate(DicomTag.ReferencedSOPInstanceUID, value);
         }
     }
 }
