@@ -6,7 +6,7 @@ namespace DicomLibrary.Iod
     {
         public string ImagerPixelSpacing
         {
-            get => Dataset.GetSingleValueOrDefault(DicomTag.ImagerPixelSpacing, string.Empty);
+            get => Dataset.TryGetString(DicomTag.ImagerPixelSpacing, out var imagerPixelSpacing) ? imagerPixelSpacing : string.Empty;
             set => Dataset.AddOrUpdate(DicomTag.ImagerPixelSpacing, value);
         }
 

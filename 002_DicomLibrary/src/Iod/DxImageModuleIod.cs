@@ -15,7 +15,7 @@ namespace DicomLibrary.Iod
 
         public string ImageType
         {
-            get => Dataset.GetSingleValueOrDefault(DicomTag.ImageType, string.Empty);
+            get => Dataset.TryGetString(DicomTag.ImageType, out var imageType) ? imageType : string.Empty;
             set => Dataset.AddOrUpdate(DicomTag.ImageType, value);
         }
 
@@ -98,7 +98,7 @@ namespace DicomLibrary.Iod
         }
         public string PatientOrientation
         {
-            get => Dataset.GetSingleValueOrDefault(DicomTag.PatientOrientation, string.Empty);
+            get => Dataset.TryGetString(DicomTag.PatientOrientation, out var patientOrientation) ? patientOrientation : string.Empty;
             set => Dataset.AddOrUpdate(DicomTag.PatientOrientation, value);
         }
         public string BurnedInAnnotation
