@@ -36,16 +36,14 @@ namespace DicomLibrary
             var bodyPartExamined = string.Empty;
             if (bodyPartExaminedSource == BodyPartExaminedSource.RequestedProcedureCodeSequenceCodeValue)
             {
-                var requestedProcedureCodeSequence = dataset.GetSequence(DicomTag.RequestedProcedureCodeSequence);
-                if (requestedProcedureCodeSequence != null && requestedProcedureCodeSequence.Items.Count > 0)
+                if (dataset.TryGetSequence(DicomTag.RequestedProcedureCodeSequence, out var requestedProcedureCodeSequence) && requestedProcedureCodeSequence.Items.Count > 0)
                 {
                     bodyPartExamined = requestedProcedureCodeSequence.Items[0].GetSingleValueOrDefault<string>(DicomTag.CodeValue, string.Empty);
                 }
             }
             else if (bodyPartExaminedSource == BodyPartExaminedSource.ProcedureCodeSequenceCodeValue)
             {
-                var procedureCodeSequence = dataset.GetSequence(DicomTag.ProcedureCodeSequence);
-                if (procedureCodeSequence != null && procedureCodeSequence.Items.Count > 0)
+                if (dataset.TryGetSequence(DicomTag.ProcedureCodeSequence, out var procedureCodeSequence) && procedureCodeSequence.Items.Count > 0)
                 {
                     bodyPartExamined = procedureCodeSequence.Items[0].GetSingleValueOrDefault<string>(DicomTag.CodeValue, string.Empty);
                 }
@@ -86,7 +84,7 @@ namespace DicomLibrary
         {
             get;
         }
-        public override string PerformingPhysician => _performingPhysician ?? base.PerformingPhysician;
+        public override string PerformingPhysician => string.IsNullOrEmpty(_performingPhysician) ? base.PerformingPhysician : _performingPhysician;
 
         public override string ToString()
         {
