@@ -36,7 +36,7 @@ namespace DicomLibrary
                 throw new ArgumentNullException("remoteNode");
             }
 
-            var request = new DicomNGetRequest(DicomUID.PrinterInstance, DicomUID.PrinterInstance);
+            var request = new DicomNGetRequest(DicomUID.Printer, DicomUID.PrinterInstance);
 
             var client = new DicomClient(
                 remoteNode.Host, remoteNode.Port,
@@ -64,6 +64,7 @@ namespace DicomLibrary
                 };
 
             await client.SendAsync(cancellation, DicomClientCancellationMode.ImmediatelyReleaseAssociation);
+            task.TrySetCanceled();
 
             return await task.Task;
         }
@@ -152,7 +153,7 @@ namespace DicomLibrary
 
             if (!string.IsNullOrWhiteSpace(regularPrinter))
             {
-                var printDocument = new PrintDocument();
+                using var printDocument = new PrintDocument();
                 printDocument.PrinterSettings.PrinterName = regularPrinter;
                 if (!printDocument.PrinterSettings.IsValid)
                 {
@@ -262,7 +263,10 @@ namespace DicomLibrary
                 var enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new Bitmap(outStream);
+                using (var decoded = new Bitmap(outStream))
+                {
+                    bitmap = new Bitmap(decoded);
+                }
             }
 
             return bitmap;
@@ -357,6 +361,13 @@ namespace DicomLibrary
             await client.AddRequestAsync(filmSessionRequest).ConfigureAwait(false);
 
             var cancelPrinting = new CancellationTokenSource();
+            filmSessionRequest.OnResponseReceived = (request, response) =>
+            {
+                if (response.Status.State == DicomState.Failure)
+                {
+                    cancelPrinting.Cancel();
+                }
+            };
 
             foreach (var filmbox in session.BasicFilmBoxes)
             {
@@ -367,6 +378,10 @@ namespace DicomLibrary
 
                 filmBoxRequest.OnResponseReceived = (request, response) =>
                 {
+                    if (response.Status.State == DicomState.Failure)
+                    {
+                        cancelPrinting.Cancel();
+                    }
                     if (response.HasDataset
                         && response.Dataset.TryGetSequence(
                             DicomTag.ReferencedImageBoxSequence,
@@ -403,7 +418,16 @@ namespace DicomLibrary
                 }
 
                 await client.AddRequestAsync(
-                    new DicomNActionRequest(FilmBox.SOPClassUID, filmbox.SOPInstanceUID, 1));
+                    new DicomNActionRequest(FilmBox.SOPClassUID, filmbox.SOPInstanceUID, 1)
+                    {
+                        OnResponseReceived = (request, response) =>
+                        {
+                            if (response.Status.State == DicomState.Failure)
+                            {
+                                cancelPrinting.Cancel();
+                            }
+                        }
+                    });
 
                 await client.AddRequestAsync(new DicomNDeleteRequest(FilmBox.SOPClassUID, filmbox.SOPInstanceUID));
             }
@@ -447,6 +471,14 @@ namespace DicomLibrary
                 {
                     rows = int.Parse(format[0]);
                     columns = int.Parse(format[1]);
+                }
+            }
+            else if ((imageFormat[0] == "ROW" || imageFormat[0] == "COL") && imageFormat.Length == 2)
+            {
+                rows = 1;
+                foreach (var count in imageFormat[1].Split(new[] { ',' }))
+                {
+                    columns += int.Parse(count);
                 }
             }
             return rows * columns;
