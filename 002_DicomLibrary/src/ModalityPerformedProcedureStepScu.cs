@@ -27,12 +27,16 @@ namespace DicomLibrary
             };
             var scu = new DicomClient();
             scu.AddRequest(request);
+            DicomStatus status = null;
             request.OnResponseReceived = delegate(DicomNCreateRequest rq, DicomNCreateResponse rp)
             {
+                status = rp.Status;
                 if (rp.Status.State == DicomState.Success)
                     sopInstanceUid = rp.SOPInstanceUID;
             };
             scu.Send(remoteNode.Host, remoteNode.Port, false, localNode.AeTitle, remoteNode.AeTitle);
+            if (status == null || status.State == DicomState.Failure)
+                throw new DicomNetworkException(string.Format("Failed or missing N-CREATE response {0}.", status));
             return sopInstanceUid.UID;
         }
 
@@ -56,12 +60,16 @@ namespace DicomLibrary
             };
             var scu = new DicomClient();
             scu.AddRequest(request);
+            DicomStatus status = null;
             request.OnResponseReceived = delegate (DicomNCreateRequest rq, DicomNCreateResponse rp)
             {
+                status = rp.Status;
                 if (rp.Status.State == DicomState.Success)
                     sopInstanceUid = rp.SOPInstanceUID;
             };
             await scu.SendAsync(remoteNode.Host, remoteNode.Port, false, localNode.AeTitle, remoteNode.AeTitle);
+            if (status == null || status.State == DicomState.Failure)
+                throw new DicomNetworkException(string.Format("Failed or missing N-CREATE response {0}.", status));
 
             return sopInstanceUid.UID;
         }
