@@ -55,7 +55,7 @@ namespace Lanviza.Services.Cloud
             string userName = null, 
             string userImage = null)
         {
-
+            bool isStoredLogin = refreshToken == null;
             if (refreshToken == null)
             {
                 var c = this._configRepository.Get();
@@ -91,6 +91,8 @@ namespace Lanviza.Services.Cloud
             catch (Exception e)
             {
                 this._logger.LogError(e, "Can't get cloud user data");
+                if (!isStoredLogin)
+                    throw;
                 return await this.SignInAsync(this._configRepository.Get().SignInParam);
             }
 
