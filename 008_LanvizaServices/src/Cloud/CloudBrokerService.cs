@@ -60,10 +60,10 @@ namespace Lanviza.Services.Cloud
 
             if (ScheduledSyncEnabled)
             {
-                if (DateTime.Now.TimeOfDay >= ScheduledSyncStart.TimeOfDay)
+                TimeSpan now = DateTime.Now.TimeOfDay, start = ScheduledSyncStart.TimeOfDay, end = ScheduledSyncEnd.TimeOfDay;
+                if (start <= end ? now >= start && now <= end : now >= start || now <= end)
                 {
-                    if (DateTime.Now.TimeOfDay <= ScheduledSyncEnd.TimeOfDay &&
-                        _lastSync.AddMinutes((double)SyncInterval) < DateTime.Now)
+                    if (_lastSync.AddMinutes((double)SyncInterval) < DateTime.Now)
                     {
                         _lastSync = DateTime.Now;
                         TaskUtils.SafeRunAndForget(SyncStudies(), e => _log.LogError(e, "Can't send studies to the cloud"));
@@ -221,7 +221,7 @@ namespace Lanviza.Services.Cloud
                 }
                 return new GALNONIXLoginResult
                 {
-                    IsError = false
+                    IsError = !IsLoggedIn
                 };
             }
             catch (Exception ex)
@@ -574,6 +574,7 @@ namespace Lanviza.Services.Cloud
         {
             _log.LogInformation("Login in to the Cloud");
             await _loginSync.WaitAsync();
+            bool released = false;
 
             try
             {
@@ -581,6 +582,7 @@ namespace Lanviza.Services.Cloud
                 SetUserData(loginResult);
 
                 _loginSync.Release();
+                released = true;
 
                 var loginState = loginResult.IsError ? "failed" : "success";
                 _log.LogInformation($"Login {loginState} for user: {loginResult.UserName}");
@@ -589,7 +591,8 @@ namespace Lanviza.Services.Cloud
             }
             catch (Exception ex)
             {
-                _loginSync.Release();
+                if (!released)
+                    _loginSync.Release();
                 _log.LogError(ex, "Cloud login error");
                 await Authorize(_config.Get().SignInParam);
             }
