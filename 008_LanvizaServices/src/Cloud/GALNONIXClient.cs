@@ -59,6 +59,7 @@ namespace Lanviza.Services.Cloud
             if (!_organization.Locations.Any())
             {
                 _log.Log(LogLevel.Error, "User Roles are empty!");
+                _location = null;
                 return;
             }
 
@@ -230,6 +231,8 @@ namespace Lanviza.Services.Cloud
 
             _log.LogInformation("Starting send Read request: " + requestUrl);
             var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+                _accessToken = "";
             var responseStr = await response.Content.ReadAsStringAsync();
             _log.LogInformation("Read response: " + responseStr);
 
@@ -312,6 +315,8 @@ namespace Lanviza.Services.Cloud
             _log.LogDebug($"Sending confirmation for notification: {notificationId}");
 
             var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+                _accessToken = "";
             _log.LogDebug($"Confirmation response: " + await response.Content.ReadAsStringAsync());
             response.EnsureSuccessStatusCode();
         }
@@ -329,6 +334,8 @@ namespace Lanviza.Services.Cloud
             _log.LogDebug($"Loading file: {url}");
 
             var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+                _accessToken = "";
             response.EnsureSuccessStatusCode();
             _log.LogDebug($"File loaded: {url}");
             return await response.Content.ReadAsStringAsync();
@@ -347,6 +354,8 @@ namespace Lanviza.Services.Cloud
             _log.LogDebug($"Sending missing notification request: {requestUrl}");
 
             var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+                _accessToken = "";
             response.EnsureSuccessStatusCode();
             var responseStr = await response.Content.ReadAsStringAsync();
             _log.LogDebug($"Sending missing notification Success. Response: " + responseStr);
