@@ -63,6 +63,7 @@ namespace Lanviza.Services.Cloud
             var request = new HttpRequestMessage(HttpMethod.Post, url);
             request.Content = new StringContent(payload, Encoding.UTF8, "application/json");
             var result = await _httpClient.SendAsync(request);
+            result.EnsureSuccessStatusCode();
 
             var jsonResponse = await result.Content.ReadAsStringAsync();
             var loginResult = JsonConvert.DeserializeObject<LoginResult>(jsonResponse);
