@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Toolkit.Uwp.Notifications;
@@ -24,6 +25,7 @@ namespace Lanviza.Services
         private readonly ICloudBrokerService _cloudBroker;
         private readonly IStudyInfoProvider _studyInfoProvider;
         private readonly IGeoLocationService _geoLocationService;
+        private CancellationTokenSource _notificationsCancellation;
 
         public WnsService(
             ILogger<WnsService> log, 
@@ -109,9 +111,12 @@ namespace Lanviza.Services
             if (_geoLocationService.IsCloudBlockedCountry)
                 return Task.CompletedTask;
             
+            _notificationsCancellation?.Cancel();
+            _notificationsCancellation = new CancellationTokenSource();
+            CancellationToken token = _notificationsCancellation.Token;
             TaskUtils.SafeRunAndForget(
                 Task.Delay(TimeSpan.FromSeconds(5))
-                    .ContinueWith(RequestNotifications),
+                    .ContinueWith(t => RequestNotifications(token)),
                 e => _log.LogError(e, "Can't request for new telerad notifications"));
 
             IsStarted = true;
@@ -119,9 +124,9 @@ namespace Lanviza.Services
             return Task.CompletedTask;
         }
 
-        private async Task RequestNotifications(Task t)
+        private async Task RequestNotifications(CancellationToken token)
         {
-            while (true)
+            while (!token.IsCancellationRequested)
             {
                 try
                 {
@@ -138,12 +143,13 @@ namespace Lanviza.Services
                     _log.LogError(e, "Can't check for new Radiology Notifications");
                 }
                 
-                await Task.Delay(TimeSpan.FromMinutes(_config.Get().ReportCheckDelayMinutes));
+                await Task.Delay(TimeSpan.FromMinutes(_config.Get().ReportCheckDelayMinutes), token);
             }
         }
 
         public Task Stop()
         {
+            _notificationsCancellation?.Cancel();
             ToastNotificationManagerCompat.OnActivated -= ProcessToastAction;
             ToastNotificationManagerCompat.Uninstall();
 
