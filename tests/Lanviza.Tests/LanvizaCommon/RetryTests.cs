@@ -11,11 +11,11 @@ namespace Lanviza.Tests.LanvizaCommon
         public async Task RetryStopsAtTheFirstSuccessAndGivesUpAfterTheRetries()
         {
             int calls = 0;
-            await MiscUtils.Retry(() => Task.FromResult(++calls == 3), 5, TimeSpan.FromMilliseconds(1));
+            Assert.True(await MiscUtils.Retry(() => Task.FromResult(++calls == 3), 5, TimeSpan.FromMilliseconds(1)));
             Assert.Equal(3, calls);
 
             calls = 0;
-            await MiscUtils.Retry(() => Task.FromResult(++calls < 0), 2, TimeSpan.FromMilliseconds(1));
+            Assert.False(await MiscUtils.Retry(() => Task.FromResult(++calls < 0), 2, TimeSpan.FromMilliseconds(1)));
             Assert.Equal(3, calls);
         }
     }

@@ -35,7 +35,7 @@ namespace Lanviza.Common.Utils
             int retry = 0;
             while (!await func() && retry++ < retries)
                 await Task.Delay(delay);
-            return retry >= retries;
+            return retry <= retries;
         }
 
 
