@@ -42,6 +42,22 @@ namespace Lanviza.Tests.LanvizaCommon
         }
 
         [Fact]
+        public async Task NestedFileWithoutAFolderEntryIsExtracted()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            try
+            {
+                await Zip.UnpackEntry("sub/a.txt", Text("alpha"), folder);
+
+                Assert.Equal("alpha", File.ReadAllText(Path.Combine(folder, "sub", "a.txt")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public async Task EntryOutsideTheTargetIsNotWritten()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "target");

@@ -84,6 +84,7 @@ namespace Lanviza.Common.Utils
                     return;
                 }
 
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
                 using (FileStream target = File.Create(file))
                 {
                     await stream.CopyToAsync(target);
