@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
 using Lanviza.Common.Utils;
 using Xunit;
 
@@ -50,6 +53,14 @@ namespace Lanviza.Tests.LanvizaCommon
             string xml = Serializer.ToXmlString(new Item { Name = "x" });
 
             Assert.Equal("x", Serializer.FromJsonString<Item>(xml).Name);
+        }
+
+        [Fact]
+        public async Task MissingUpperCaseJsonFileFailsInsteadOfLooping()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".JSON");
+
+            await Assert.ThrowsAsync<FileNotFoundException>(() => Serializer.FromFileAsync<Item>(file));
         }
     }
 }

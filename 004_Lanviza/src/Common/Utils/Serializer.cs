@@ -88,7 +88,7 @@ namespace Lanviza.Common.Utils
             catch
             {
                 if (isJson)
-                    return await FromFileAsync<T>(filePath.Replace(".json", ".xml"));
+                    return await FromFileAsync<T>(Path.ChangeExtension(filePath, ".xml"));
                 throw;
             }
         }
@@ -118,7 +118,7 @@ namespace Lanviza.Common.Utils
 
         public static void ToFile(string fileName, object o)
         {
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 File.WriteAllText(fileName, Path.GetExtension(fileName) == ".json" ? o.ToJsonString() : ToXmlString(o));
                 VEnvironment.SetFullControlForAllUsersOnFile(fileName);
