@@ -150,7 +150,7 @@ namespace Lanviza.Common
 
         bool ICommand.CanExecute(object parameter)
         {
-            return CanExecute((T)parameter);
+            return (parameter != null || default(T) == null) && CanExecute((T)parameter);
         }
 
         void ICommand.Execute(object parameter)
