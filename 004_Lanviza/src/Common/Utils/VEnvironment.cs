@@ -137,6 +137,7 @@ namespace Lanviza.Common.Utils
         {
             if (!File.Exists(newFileName) && File.Exists(oldFileName))
             {
+                EnsurePath(newFileName);
                 File.Copy(oldFileName, newFileName);
                 SetFullControlForAllUsersOnFile(newFileName);
             }
