@@ -509,7 +509,7 @@ namespace Lanviza.Common.Utils
         public static string SaveToDesktop(FrozenBitmapSource bitmap)
         {
             var fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
-                $"LOST SHOT {DateTime.Now:dd MM yyyy mm-ss}.tiff");
+                $"LOST SHOT {DateTime.Now:dd MM yyyy HH-mm-ss}.tiff");
             using var file = File.Create(fileName);
             SaveTiff(bitmap, file);
             return fileName;
