@@ -25,7 +25,15 @@ namespace Lanviza.Common.Network.Udp
             _receiveTimeout = receiveTimeout;
 
             _udpClient = new UdpClient();
-            _udpClient.Client.Bind(new IPEndPoint(IPAddress.Any, port));
+            try
+            {
+                _udpClient.Client.Bind(new IPEndPoint(IPAddress.Any, port));
+            }
+            catch
+            {
+                _udpClient.Close();
+                throw;
+            }
         }
 
         public async Task<IPEndPoint> ReceiveAsync()
