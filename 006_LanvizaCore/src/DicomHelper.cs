@@ -14,9 +14,9 @@ namespace Lanviza.Core
     {
         /// <summary>
         /// Components are decimal digits with no leading zero, at least two of them, separated by
-        /// dots. A lone "0" component does not match.
+        /// dots. A lone "0" component matches.
         /// </summary>
-        private static readonly Regex UIDRegex = new Regex("^(([1-9][0-9]*))(\\.([1-9][0-9]*))+$", RegexOptions.Compiled | RegexOptions.Singleline);
+        private static readonly Regex UIDRegex = new Regex("^((0|[1-9][0-9]*))(\\.(0|[1-9][0-9]*))+$", RegexOptions.Compiled | RegexOptions.Singleline);
 
         public static bool IsUidValid(string uid) => !string.IsNullOrWhiteSpace(uid) && UIDRegex.IsMatch(uid);
 

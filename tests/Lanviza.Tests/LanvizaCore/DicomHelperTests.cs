@@ -11,7 +11,7 @@ namespace Lanviza.Tests.LanvizaCore
         [Theory]
         [InlineData("1.2.840.10008.1.2", true)]
         [InlineData("1.02.3", false)]
-        [InlineData("1.0.3", false)]
+        [InlineData("1.0.3", true)]
         [InlineData("1", false)]
         [InlineData("1..2", false)]
         [InlineData(" ", false)]
