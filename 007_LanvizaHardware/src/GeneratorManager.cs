@@ -14,13 +14,14 @@ namespace Lanviza.Hardware
         private const int MAX_GENERATOR_CONNECTION_RETRIES = 5;
         private readonly ILog _log;
         private readonly Type[] _generatorTypes;
+        private readonly IGenerator[] _generators;
 
         private bool _isGeneratorCharging;
 
         private IGenerator _generator;
 
         /// <summary>
-        /// Every plugin type is instantiated once here just to collect its models; each type must
+        /// Every plugin type is instantiated once here to collect its models; each type must
         /// have a public parameterless constructor and implement IGenerator, or construction
         /// throws.
         /// </summary>
@@ -31,6 +32,7 @@ namespace Lanviza.Hardware
 
             var generators = this._generatorTypes.Select(Activator.CreateInstance).Cast<IGenerator>().ToArray();
             this.SupportedModels = generators?.SelectMany(g => g.SupportedModels).ToArray();
+            this._generators = generators;
 
             // With plugins present the manager starts out reporting "charging", so nothing fires
             // before a generator reports otherwise.
@@ -127,8 +129,8 @@ namespace Lanviza.Hardware
             // returns normally.
             void ErrorHandler(string m) => cantConnect = true;
 
-            // Only the first plugin type is used, whichever plugin declared the chosen model.
-            var generatorType = this._generatorTypes.FirstOrDefault();
+            // The plugin type that declared the chosen model is used.
+            var generatorType = this._generators.FirstOrDefault(g => g.SupportedModels.Contains(model))?.GetType();
             var generator = (IGenerator)(generatorType != null ? Activator.CreateInstance(generatorType) : null);
             if (generator == null)
             { 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Devices;
@@ -7,6 +8,21 @@ using Xunit;
 
 namespace Lanviza.Tests.LanvizaHardware
 {
+    public class OtherGenerator : IGenerator
+    {
+        public IEnumerable<GeneratorModel> SupportedModels { get; } = new[] { new GeneratorModel("Other HF", true, true, false, true, true, true) };
+
+        public event Action<bool> ChargingChanged { add { } remove { } }
+
+        public event Action<string> Error { add { } remove { } }
+
+        public ILog Log { get; set; }
+
+        public Task CreateService() => Task.CompletedTask;
+
+        public Task ConnectTo(GeneratorModel model, int port) => Task.CompletedTask;
+    }
+
     public class GeneratorManagerTests
     {
         private const string MODEL = "Stand-in HF";
@@ -21,6 +37,16 @@ namespace Lanviza.Tests.LanvizaHardware
 
             Assert.IsType<StandInGenerator>(_manager.Generator);
             Assert.Equal(MODEL, _manager.ConnectedModel.Name);
+        }
+
+        [Fact]
+        public async Task ModelOfTheSecondPluginConnectsThroughThatPlugin()
+        {
+            var manager = new GeneratorManager(LogManager.GetLogger(typeof(GeneratorManagerTests)), new[] { typeof(StandInGenerator), typeof(OtherGenerator) });
+
+            await manager.Connect("Other HF", 3);
+
+            Assert.IsType<OtherGenerator>(manager.Generator);
         }
 
         [Fact]
