@@ -56,10 +56,13 @@ namespace Lanviza.Hardware
                         {
                             // GetProcessById throws once the process is gone, so the catch also
                             // ends the loop.
-                            if(Process.GetProcessById(ParentProcessId).HasExited)
+                            using(var parent = Process.GetProcessById(ParentProcessId))
                             {
-                                Console.WriteLine("Parent process has exited, exiting");
-                                break;
+                                if(parent.HasExited)
+                                {
+                                    Console.WriteLine("Parent process has exited, exiting");
+                                    break;
+                                }
                             }
                         }
                         catch
