@@ -23,11 +23,13 @@ namespace Lanviza.Services.Reports
 
         /// <summary>
         /// Overload resolution picks this constructor for a lone IEnumerable&lt;Cell&gt; and for
-        /// params Cell[], so those rows get padding 0, while rows built from strings get 2.
+        /// params Cell[], so those rows get the same padding of 2 as rows built from strings.
         /// </summary>
         public Row(IEnumerable<Cell> cells)
         {
             Cells = cells;
+            BottomPadding = 2;
+            TopPadding = 2;
         }
 
         public Row(HorizontalAlignment horizontalAlignment, params string[] cells)
