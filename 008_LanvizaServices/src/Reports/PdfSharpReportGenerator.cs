@@ -159,7 +159,7 @@ namespace Lanviza.Services.Reports
 			{
 				case Paragraph paragraph:
 					if (paragraph.Content == null)
-						break;
+						return (0, 0);
 					section.AddParagraph(paragraph.Content);
 					break;
 				case Image image:
@@ -267,6 +267,8 @@ namespace Lanviza.Services.Reports
 					switch (el)
 					{
 						case Paragraph paragraph:
+							if (paragraph.Content == null)
+								break;
 							cell.AddParagraph(paragraph.Content).Format.Alignment = ToParagraphAlignment(paragraph.HorizontalAlignment);
 							break;
 						case Image image:

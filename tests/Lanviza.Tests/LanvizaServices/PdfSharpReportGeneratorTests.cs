@@ -101,6 +101,15 @@ namespace Lanviza.Tests.LanvizaServices
         }
 
         [Fact]
+        public void AGridParagraphWithoutContentRenders()
+        {
+            var grid = new Grid(new Rows((1, LengthType.Auto), (1, LengthType.Auto)), new Columns((1, LengthType.Auto)),
+                (0, 0, new Paragraph(null)), (1, 0, new Paragraph("bottom")));
+
+            Assert.Equal(1, PdfSharpReportGenerator.Render(new Page(grid)).PageCount);
+        }
+
+        [Fact]
         public void LengthsSizeFixedAndFactorFirstAndShareTheRestByAuto()
         {
             var lengths = PdfSharpReportGenerator.ComputeLengths(20,
