@@ -4,6 +4,7 @@ using Microsoft.Data.Analysis;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Lanviza.Services
@@ -93,6 +94,9 @@ namespace Lanviza.Services
                 foreach (var cell in row.Elements<Cell>())
                 {
                     var tableColumn = XlsxTableColumn.GetColumn(cell.CellReference);
+                    // A cell under no header belongs to no column.
+                    if (!columns.Any(c => c.Column == tableColumn))
+                        continue;
                     if (cell.DataType != null)
                     {
                         switch (cell.DataType.Value)
@@ -104,7 +108,7 @@ namespace Lanviza.Services
                                     dataColumns.Add(tableColumn, dataColumn);
                                 }
                                 if (cell.CellValue != null && cell.CellValue.TryGetDecimal(out decimal v))
-                                    dataColumn[rowIndex] = v;
+                                    dataColumn[rowIndex] = dataColumn is StringDataFrameColumn ? (object)cell.CellValue.Text : v;
                                 else
                                    continue;
                                 break;
@@ -114,6 +118,8 @@ namespace Lanviza.Services
                                     sharedStringColumn = new StringDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
                                     dataColumns.Add(tableColumn, sharedStringColumn);
                                 }
+                                else if (!(sharedStringColumn is StringDataFrameColumn))
+                                    dataColumns[tableColumn] = sharedStringColumn = ToStringColumn(sharedStringColumn);
                                 sharedStringColumn[rowIndex] = GetSharedString(cell, workbook);
                                 break;
                             case CellValues.String:
@@ -122,6 +128,8 @@ namespace Lanviza.Services
                                     stringColumn = new StringDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
                                     dataColumns.Add(tableColumn, stringColumn);
                                 }
+                                else if (!(stringColumn is StringDataFrameColumn))
+                                    dataColumns[tableColumn] = stringColumn = ToStringColumn(stringColumn);
                                 stringColumn[rowIndex] = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
                                 break;
                             case CellValues.Date:
@@ -131,7 +139,7 @@ namespace Lanviza.Services
                                     dataColumns.Add(tableColumn, dateColumn);
                                 }
                                 if (cell.CellValue != null && cell.CellValue.TryGetDateTime(out var dt))
-                                    dateColumn[rowIndex] = dt;
+                                    dateColumn[rowIndex] = dateColumn is StringDataFrameColumn ? (object)cell.CellValue.Text : dt;
                                 else
                                     continue;
 
@@ -145,6 +153,8 @@ namespace Lanviza.Services
                             stringColumn = new StringDataFrameColumn(columns.First(c => c.Column == tableColumn).Name, dataRowCount);
                             dataColumns.Add(tableColumn, stringColumn);
                         }
+                        else if (!(stringColumn is StringDataFrameColumn))
+                            dataColumns[tableColumn] = stringColumn = ToStringColumn(stringColumn);
                         stringColumn[rowIndex] = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
                     }
                 }
@@ -153,5 +163,11 @@ namespace Lanviza.Services
 
             return new DataFrame(columns.Where(c => dataColumns.ContainsKey(c.Column)).Select(c => dataColumns[c.Column]));
         }
+
+        /// <summary>
+        /// A column of numbers or dates that meets a text cell turns into a text column.
+        /// </summary>
+        private static DataFrameColumn ToStringColumn(DataFrameColumn column) =>
+            new StringDataFrameColumn(column.Name, column.Cast<object>().Select(v => (v as IFormattable)?.ToString(null, CultureInfo.InvariantCulture)));
     }
 }

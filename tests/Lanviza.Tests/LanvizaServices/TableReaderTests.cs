@@ -71,5 +71,27 @@ namespace Lanviza.Tests.LanvizaServices
             Assert.Equal(new[] { 2.5m, 4m }, table.GetValues<decimal>(table.Columns.ElementAt(1)));
             Assert.Equal(new[] { "first", "second" }, table.GetValues(table.Columns.ElementAt(2)));
         }
+
+        [Fact]
+        public void ReadsAnXlsxColumnOfNumbersAndTextAsTextAndSkipsCellsWithoutHeader()
+        {
+            using (var document = SpreadsheetDocument.Create(_path, SpreadsheetDocumentType.Workbook))
+            {
+                var workbook = document.AddWorkbookPart();
+                workbook.Workbook = new Workbook();
+                var sheets = workbook.Workbook.AppendChild(new Sheets());
+
+                AddSheet(workbook, sheets, "Codes",
+                    new Row(Typed("A1", "Code", CellValues.String)),
+                    new Row(Typed("A2", "2.50", CellValues.Number), Typed("B2", "note", CellValues.String)),
+                    new Row(Typed("A3", "C3", CellValues.String)),
+                    new Row(Typed("A4", "4", CellValues.Number)));
+            }
+
+            var table = new TableReader().GetXlsxTables(_path).Single();
+
+            Assert.Equal(typeof(string), table.Columns.Single().DataType);
+            Assert.Equal(new[] { "2.50", "C3", "4" }, table.GetValues(table.Columns.Single()));
+        }
     }
 }
