@@ -44,7 +44,7 @@ namespace Lanviza.Services
                 }
                 if (birthColumn.DataType == typeof(string)) {
                     if (!string.IsNullOrEmpty(birthMapping.Format)) {
-                        return birthColumn.Cast<string?>().Select(s => (DateTime?)DateTime.ParseExact(s!, birthMapping.Format, null));
+                        return birthColumn.Cast<string?>().Select(s => DateTime.TryParseExact(s, birthMapping.Format, null, System.Globalization.DateTimeStyles.None, out DateTime t) ? t : (DateTime?)null);
                     }
                     return birthColumn.Cast<string?>().Select(s => DateTime.TryParse(s, out DateTime t) ? t : (DateTime?)null);
                 }
@@ -192,7 +192,7 @@ namespace Lanviza.Services
             if (mapping.Length == table.Columns.Count) {
                 return GetFulMappings(table, mapping);
             } else if (mapping.Length > 0) {
-                GetPartialMappings(table, mapping);
+                return GetPartialMappings(table, mapping);
             }
             mapping = GetWeaklySimilarMappings(knownMappings, table);
             if (mapping.Length == table.Columns.Count) {
@@ -208,9 +208,9 @@ namespace Lanviza.Services
         }
 
         static IEnumerable<ImportColumnMapping> GetPartialMappings(DataFrame table, IEnumerable<ImportColumnMapping> mappings) {
-            var known = mappings.ToDictionary(m => m.ColumnName.Name, m => m);
-            return table.Columns.Select(c => known.ContainsKey(c.Name) ?
-                GetColumnMapping(c, known[c.Name]) : 
+            var known = mappings.ToDictionary(m => m.ColumnName.NormalizedName, m => m);
+            return table.Columns.Select(c => known.ContainsKey(TableColumnName.GetNormalizedName(c.Name)) ?
+                GetColumnMapping(c, known[TableColumnName.GetNormalizedName(c.Name)]) : 
                 new ImportColumnMapping(c.Name, StudyField.None, GetColumnType(c)));
         }
 
