@@ -854,6 +854,7 @@ namespace Lanviza.Services
             {
                 var last = await db.Studies.Where(s => s.DicomUID == studyDicomId)
                     .SelectMany(s => s.Shots.SelectMany(sh => sh.SendingHistories))
+                    .Where(h => h.IsTelerad)
                     .OrderByDescending(h => h.ID)
                     .FirstAsync();
                 last.IsSent = false;
