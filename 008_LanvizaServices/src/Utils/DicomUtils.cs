@@ -51,12 +51,19 @@ namespace Lanviza.Services.Utils
                         result = new byte[width * height];
                         Parallel.For(0, result.Length, (i) =>
                         {
-                            result[i] = bytes[i * 2];
+                            result[i] = bytes[i * 2 + 1];
                         });
 
                         return StorePixelsToDataset(dataset, width, height, result);
                     }
-                    return StorePixelsToDataset(dataset, width, height, bytes, (byte)pixelDepth);
+                    result = new byte[bytes.Length];
+                    Parallel.For(0, bytes.Length / 2, (i) =>
+                    {
+                        var sample = (bytes[i * 2] | bytes[i * 2 + 1] << 8) >> (16 - (int)pixelDepth);
+                        result[i * 2] = (byte)sample;
+                        result[i * 2 + 1] = (byte)(sample >> 8);
+                    });
+                    return StorePixelsToDataset(dataset, width, height, result, (byte)pixelDepth);
                 }
             }
 
@@ -98,8 +105,8 @@ namespace Lanviza.Services.Utils
 
             var bitsAllocated = bitRate == 8 ? (ushort)8 : (ushort)16;
             item.AddOrUpdate(DicomTag.BitsAllocated, bitsAllocated);
-            item.AddOrUpdate(DicomTag.BitsStored, bitRate);
-            item.AddOrUpdate(DicomTag.HighBit, (ushort)(bitsAllocated - 1));
+            item.AddOrUpdate(DicomTag.BitsStored, (ushort)bitRate);
+            item.AddOrUpdate(DicomTag.HighBit, (ushort)(bitRate - 1));
             item.AddOrUpdate(DicomTag.PixelRepresentation, (ushort)0);
             item.AddOrUpdate(DicomTag.SamplesPerPixel, (ushort)1);
             item.AddOrUpdate(DicomTag.PhotometricInterpretation, Dicom.Imaging.PhotometricInterpretation.Monochrome2.Value);
