@@ -51,9 +51,11 @@ namespace Lanviza.Services
         public async Task ImportStudiesXlsx(string studiesToImport, IEnumerable<ImportColumnMapping> mappings, User by, IProgress<double> progress)
         {
             var tables = XlsxTableExtractor.GetTables(studiesToImport);
-            var fullProgress = new Progress<double>(p => { progress.Report(p / tables.Count()); });
+            var done = 0;
             foreach (var table in tables)
             {
+                var offset = done++;
+                var fullProgress = new Progress<double>(p => { progress.Report((offset + p) / tables.Count()); });
                 await SaveStudies(table, mappings, by, fullProgress);
             }
         }
