@@ -20,6 +20,8 @@ namespace Lanviza.Services
             _timer = new Timer(
                 async _ =>
                 {
+                    // a tick that comes while the last one still runs is skipped
+                    if (Interlocked.Exchange(ref _busy, 1) == 1) return;
                     var currentState = State;
                     try
                     {
@@ -37,6 +39,7 @@ namespace Lanviza.Services
                     }
                     try { if (currentState != State) await onConnectionStateChanged(State); }
                     catch (Exception ex) { log.LogError(ex, "Failed connection state changed handler."); }
+                    Interlocked.Exchange(ref _busy, 0);
                 },
                 null,
                 System.TimeSpan.Zero,
@@ -60,6 +63,7 @@ namespace Lanviza.Services
         private const int PERIOD_S = 4;
         private Timer _timer;
         private IPAddress _latestIP = IPAddress.None;
+        private int _busy;
     }
 
 }

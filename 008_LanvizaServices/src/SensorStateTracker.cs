@@ -23,8 +23,10 @@ namespace Lanviza.Services
 
             _sensor.StateChanged += OnSensorStateChanged;
 
-            // Trigger initial state
-            OnSensorStateChanged(sensor, sensor.State);
+            // Trigger initial state, the default one too
+            State = sensor.State;
+            _onStateChanged(State).SafeRunAndForget(ex => _log.LogError(ex,
+                "Failed to handle sensor {0} state {1} change.", sensor, State));
         }
 
         public SensorState State { get; private set; }

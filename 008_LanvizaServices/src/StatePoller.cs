@@ -12,10 +12,14 @@ namespace Lanviza.Services
 
         private Timer _timer;
 
+        private int _busy;
+
         public StatePoller(ILogger<StatePoller> log, IConfiguredSensor sensor, Func<SensorState, Task> onStateChanged)
         {
             _timer = new Timer(async state =>
             {
+                // a tick that comes while the last one still runs is skipped
+                if (Interlocked.Exchange(ref _busy, 1) == 1) return;
                 var oldState = State;
                 try
                 {
@@ -35,6 +39,7 @@ namespace Lanviza.Services
                 {
                     log.LogError(ex, "Failed state changed handler.");
                 }
+                Interlocked.Exchange(ref _busy, 0);
             }, null, TimeSpan.Zero, TimeSpan.FromSeconds(PERIOD_S));
         }
 
