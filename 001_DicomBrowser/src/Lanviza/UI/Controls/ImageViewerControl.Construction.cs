@@ -23,7 +23,7 @@ namespace Lanviza.UI.Controls
         /// <summary>
         /// Refits only for a non-null value; clearing Source leaves the zoom unchanged.
         /// </summary>
-        private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d != null && e.NewValue != null)
                 ((ImageViewerControl)d).UpdateZoom();

@@ -21,7 +21,7 @@ namespace Lanviza.UI.Controls
     {
         #region Dependency Properties
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source",
-            typeof (ImageSource), typeof (ImageViewerControl), new PropertyMetadata(null, PropertyChangedCallback));
+            typeof (ImageSource), typeof (ImageViewerControl), new PropertyMetadata(null, OnSourceChanged));
 
         public ImageSource Source
         {
