@@ -2,12 +2,7 @@
  * Construction wires the image's size changes to the fit logic and refits whenever the Source
  * dependency property gets a new non-null image.
  */
-using System;
-using System.CodeDom.Compiler;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Markup;
-using System.Windows.Media.Animation;
 
 namespace Lanviza.UI.Controls
 {
