@@ -320,10 +320,9 @@ namespace DicomBrowser.ViewModels
       set 
       {
         (double newLevel, double newWindow) = value;
-        var (window, level) = (_window, _level);
 
         // An unchanged pair returns early, so no table is built and no processing is scheduled.
-        if (newLevel == level && newWindow == window) return;
+        if (newLevel == _level && newWindow == _window) return;
 
         (_window, _level, LUT) = GenerateLut(newWindow, newLevel, Invert);
 
@@ -441,7 +440,7 @@ namespace DicomBrowser.ViewModels
     {
       return _windowLevelThrottle.Schedule(() =>
       {
-        return UpdateHistograms((BitmapSource)Image.ToFrozen(), LUT);
+        return UpdateHistograms(Image.ToFrozen(), LUT);
       }, LogError);
     }
 
