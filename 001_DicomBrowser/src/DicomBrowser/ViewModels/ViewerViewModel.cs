@@ -441,10 +441,10 @@ namespace DicomBrowser.ViewModels
       return _windowLevelThrottle.Schedule(() =>
       {
         return UpdateHistograms(Image.ToFrozen(), LUT);
-      }, LogError);
+      }, IgnoreError);
     }
 
-    private Task LogError(Exception ex)
+    private Task IgnoreError(Exception ex)
     {
       return Task.CompletedTask;
     }
