@@ -2,12 +2,7 @@
  * Construction wires the image's size changes to the fit logic and refits whenever the Source
  * dependency property gets a new non-null image.
  */
-using System;
-using System.CodeDom.Compiler;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Markup;
-using System.Windows.Media.Animation;
 
 namespace Lanviza.UI.Controls
 {
@@ -23,7 +18,7 @@ namespace Lanviza.UI.Controls
         /// <summary>
         /// Refits only for a non-null value; clearing Source leaves the zoom unchanged.
         /// </summary>
-        private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d != null && e.NewValue != null)
                 ((ImageViewerControl)d).UpdateZoom();
