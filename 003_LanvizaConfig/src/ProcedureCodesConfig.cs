@@ -57,9 +57,8 @@ namespace Lanviza.Config
 
     public ProcedureCodesConfig()
     {
-      // Uses the same group and element as DicomTag.RequestedProcedureID, matching Default's code
-      // tag, while the tag and code lists start empty.
-      CodeTag = new DicomTag(0x40, 0x1001);
+      // Matches Default's code tag, while the tag and code lists start empty.
+      CodeTag = DicomTag.RequestedProcedureID;
       Tags = new List<DicomTag>();
       Codes = new List<ProcedureCode>();
     }
