@@ -291,9 +291,7 @@ namespace Lanviza.Common.Utils
         public static FrozenBitmapSource Crop(this FrozenBitmapSource image, int left, int right, int top, int bottom)
         {
             var width = image.Source.PixelWidth;
-            var originalWidth = width;
             var height = image.Source.PixelHeight;
-            width = originalWidth;
             if (left < 0 || right < 0 || top < 0 || bottom < 0 || width <= left + right ||
                 height <= top + bottom || left + right + top + bottom == 0) return image;
 
@@ -396,9 +394,8 @@ namespace Lanviza.Common.Utils
         {
             var dpi = image.DpiX;
             var toStdDpi = dpi / 96;
-            int imageWidth;
             var imageHeight = image.PixelHeight;
-            imageWidth = image.PixelWidth;
+            var imageWidth = image.PixelWidth;
             var viewportInImageBounds = viewport == default
                 ? new Int32Rect(0, 0, imageWidth, imageHeight)
                 : viewport.ToIntRect(toStdDpi).ToImageBounds(imageWidth, imageHeight);
@@ -411,21 +408,18 @@ namespace Lanviza.Common.Utils
             var imageBounds = new Rect(new Size(imageWidth, imageHeight));
             var rt = new RotateTransform(rotationAngle);
             var bounds = rt.TransformBounds(imageBounds);
-            var width = (int)bounds.Width;
+            imageWidth = (int)bounds.Width;
             imageHeight = (int)bounds.Height;
-            imageWidth = width;
             double x = 0;
             double y = 0;
 
             if (!isEntireImage)
             {
                 viewportInImageBounds = viewport.ToIntRect(toStdDpi).ToImageBounds(imageWidth, imageHeight);
-                var left = -viewportInImageBounds.X;
+                x = -viewportInImageBounds.X;
                 y = -viewportInImageBounds.Y;
-                x = left;
-                var width2 = viewportInImageBounds.Width;
+                imageWidth = viewportInImageBounds.Width;
                 imageHeight = viewportInImageBounds.Height;
-                imageWidth = width2;
             }
 
             var matrix = rt.Value;

@@ -14,27 +14,21 @@ namespace Lanviza.Common.Utils
         public static FrozenBitmapSource Apply(FrozenBitmapSource processedImage, IReadOnlyList<ushort> lut)
         {
             var image = new GrayImage(processedImage);
-            int width;
-            int height;
+            var pixels = image.Pixels;
+            var width = image.Width;
+            var height = image.Height;
+
+            var lutTransformed = new ushort[2 * width * height];
+
+            Parallel.ForEach(Partitioner.Create(0, pixels.Length), range =>
             {
-                var pixels = image.Pixels;
-                var w = image.Width;
-                height = image.Height;
-
-                width = w;
-
-                var lutTransformed = new ushort[2 * width * height];
-
-                Parallel.ForEach(Partitioner.Create(0, pixels.Length), range =>
+                for (int i = range.Item1; i < range.Item2; i++)
                 {
-                    for (int i = range.Item1; i < range.Item2; i++)
-                    {
-                        lutTransformed[i] = lut[pixels[i]];
-                    }
-                });
+                    lutTransformed[i] = lut[pixels[i]];
+                }
+            });
 
-                return new FrozenBitmapSource(BitmapSource.Create(width, height, processedImage.DpiX, processedImage.DpiY, PixelFormats.Gray16, null, lutTransformed, 2 * width));
-            }
+            return new FrozenBitmapSource(BitmapSource.Create(width, height, processedImage.DpiX, processedImage.DpiY, PixelFormats.Gray16, null, lutTransformed, 2 * width));
         }
 
         public static void SplineLut(IList<ushort> lut, double level, double window, double xfPercent, double yfPercent, double xsPercent, double ysPercent, double leftShoulder, double rightShoulder, bool invert)

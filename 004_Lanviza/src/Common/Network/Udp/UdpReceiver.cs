@@ -21,13 +21,12 @@ namespace Lanviza.Common.Network.Udp
                 throw new ArgumentException(nameof(portNumber));
             }
 
-            var port = portNumber;
             _receiveTimeout = receiveTimeout;
 
             _udpClient = new UdpClient();
             try
             {
-                _udpClient.Client.Bind(new IPEndPoint(IPAddress.Any, port));
+                _udpClient.Client.Bind(new IPEndPoint(IPAddress.Any, portNumber));
             }
             catch
             {

@@ -18,10 +18,8 @@ namespace Lanviza.Common.Network.Udp
                 throw new ArgumentException(nameof(portNumber));
             }
 
-            var port = portNumber;
-
             _udpClient = new UdpClient();
-            _broadcastIpEndPoint = new IPEndPoint(IPAddress.Broadcast, port);
+            _broadcastIpEndPoint = new IPEndPoint(IPAddress.Broadcast, portNumber);
         }
 
         public async Task SendAsync(string message)
