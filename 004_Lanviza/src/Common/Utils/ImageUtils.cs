@@ -282,9 +282,9 @@ namespace Lanviza.Common.Utils
         public static FrozenBitmapSource HighlightBody(ICollimationMaskDetector collimationMaskDetector,
             FrozenBitmapSource image, Rect viewport)
         {
-            var image2 = new CroppedBitmap(image.Source,
+            var viewportImage = new CroppedBitmap(image.Source,
                 new Int32Rect((int)viewport.X, (int)viewport.Y, (int)viewport.Width, (int)viewport.Height));
-            var bodyThreshold = collimationMaskDetector.CalculateBodyThreshold(image2);
+            var bodyThreshold = collimationMaskDetector.CalculateBodyThreshold(viewportImage);
             return ApplyHighlightThreshold(image, bodyThreshold);
         }
 

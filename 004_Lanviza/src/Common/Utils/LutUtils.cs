@@ -171,38 +171,38 @@ namespace Lanviza.Common.Utils
 
         private static long FindLevelAscending(int[] histogram, int thresh)
         {
-            long cumulated = 0;
+            long level = 0;
             long sum = 0;
             for (int i = 1; i <= 65535; i++)
             {
                 sum = sum + histogram[i];
 
-                cumulated = i;
+                level = i;
 
                 if (sum > thresh)
                 {
                     break;
                 }
             }
-            return cumulated;
+            return level;
         }
 
         private static long FindLevelDescending(int[] histogram, int thresh)
         {
-            long cumulated = 0;
+            long level = 0;
             int sum = 0;
             for (int i = 65535; i >= 0; i--)
             {
                 sum = sum + histogram[i];
 
-                cumulated = i;
+                level = i;
 
                 if (sum > thresh)
                 {
                     break;
                 }
             }
-            return cumulated;
+            return level;
         }
 
         private static void GenerateBpData(string bodyPart, string bodyView, ProcessingHardness hardness, double[] postLUTRatios, double[] shrpCntBrt)
