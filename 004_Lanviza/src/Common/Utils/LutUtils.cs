@@ -14,27 +14,21 @@ namespace Lanviza.Common.Utils
         public static FrozenBitmapSource Apply(FrozenBitmapSource processedImage, IReadOnlyList<ushort> lut)
         {
             var image = new GrayImage(processedImage);
-            int width;
-            int height;
+            var pixels = image.Pixels;
+            var width = image.Width;
+            var height = image.Height;
+
+            var lutTransformed = new ushort[2 * width * height];
+
+            Parallel.ForEach(Partitioner.Create(0, pixels.Length), range =>
             {
-                var pixels = image.Pixels;
-                var w = image.Width;
-                height = image.Height;
-
-                width = w;
-
-                var lutTransformed = new ushort[2 * width * height];
-
-                Parallel.ForEach(Partitioner.Create(0, pixels.Length), range =>
+                for (int i = range.Item1; i < range.Item2; i++)
                 {
-                    for (int i = range.Item1; i < range.Item2; i++)
-                    {
-                        lutTransformed[i] = lut[pixels[i]];
-                    }
-                });
+                    lutTransformed[i] = lut[pixels[i]];
+                }
+            });
 
-                return new FrozenBitmapSource(BitmapSource.Create(width, height, processedImage.DpiX, processedImage.DpiY, PixelFormats.Gray16, null, lutTransformed, 2 * width));
-            }
+            return new FrozenBitmapSource(BitmapSource.Create(width, height, processedImage.DpiX, processedImage.DpiY, PixelFormats.Gray16, null, lutTransformed, 2 * width));
         }
 
         public static void SplineLut(IList<ushort> lut, double level, double window, double xfPercent, double yfPercent, double xsPercent, double ysPercent, double leftShoulder, double rightShoulder, bool invert)
@@ -177,38 +171,38 @@ namespace Lanviza.Common.Utils
 
         private static long FindLevelAscending(int[] histogram, int thresh)
         {
-            long cumulated = 0;
+            long level = 0;
             long sum = 0;
             for (int i = 1; i <= 65535; i++)
             {
                 sum = sum + histogram[i];
 
-                cumulated = i;
+                level = i;
 
                 if (sum > thresh)
                 {
                     break;
                 }
             }
-            return cumulated;
+            return level;
         }
 
         private static long FindLevelDescending(int[] histogram, int thresh)
         {
-            long cumulated = 0;
+            long level = 0;
             int sum = 0;
             for (int i = 65535; i >= 0; i--)
             {
                 sum = sum + histogram[i];
 
-                cumulated = i;
+                level = i;
 
                 if (sum > thresh)
                 {
                     break;
                 }
             }
-            return cumulated;
+            return level;
         }
 
         private static void GenerateBpData(string bodyPart, string bodyView, ProcessingHardness hardness, double[] postLUTRatios, double[] shrpCntBrt)
