@@ -56,16 +56,12 @@ namespace Lanviza.Controls
         {
             base.OnRender(drawingContext);
 
-            var size = RenderSize;
-            var values = Heights;
-            var stockPen = LineWidth;
-
             var margin = Space;
 
-            var lineWidth = stockPen;
+            var lineWidth = LineWidth;
 
-            var heights = values;
-            var actualSize = size;
+            var heights = Heights;
+            var actualSize = RenderSize;
 
             // Nothing is drawn for null or empty Heights, or before the element has a size.
             if (heights == null || heights.Length == 0 || actualSize.IsEmpty)
