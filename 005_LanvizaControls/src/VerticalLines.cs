@@ -74,7 +74,7 @@ namespace Lanviza.Controls
             var maxHeight = heights.Max();
 
             // The pen is rebuilt on every render from the current LineColor and LineWidth.
-            var penBrush = new Pen(LineColor, lineWidth);
+            var pen = new Pen(LineColor, lineWidth);
 
             for (int i = 0; i < heights.Length; i++)
             {
@@ -82,7 +82,7 @@ namespace Lanviza.Controls
                 // Lines start at the bottom edge and rise by Height × value / max. For example, a
                 // height of 100 with value 3 and max 6 puts the top at y = 50.
                 drawingContext.DrawLine(
-                    penBrush,
+                    pen,
                     new Point(x, actualSize.Height),
                     new Point(x, actualSize.Height - actualSize.Height * heights[i] / maxHeight));
             }

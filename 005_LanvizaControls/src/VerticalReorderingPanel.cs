@@ -82,12 +82,12 @@ namespace Lanviza.Controls
                 element.LostMouseCapture += OnElementLostMouseCapture;
             }
 
-            if (visualRemoved is FrameworkElement disposableElement)
+            if (visualRemoved is FrameworkElement removedElement)
             {
-                disposableElement.PreviewMouseDown -= OnElementMouseDown;
-                disposableElement.MouseMove -= OnElementMouseMove;
-                disposableElement.PreviewMouseUp -= OnElementMouseUp;
-                disposableElement.LostMouseCapture -= OnElementLostMouseCapture;
+                removedElement.PreviewMouseDown -= OnElementMouseDown;
+                removedElement.MouseMove -= OnElementMouseMove;
+                removedElement.PreviewMouseUp -= OnElementMouseUp;
+                removedElement.LostMouseCapture -= OnElementLostMouseCapture;
             }
         }
 
@@ -283,26 +283,26 @@ namespace Lanviza.Controls
             if (_newIndex > 0)
             {
                 var next = _newIndex - 1;
-                var offset1 = _offsets[next];
-                var height1 = _heights[next];
+                var neighbourOffset = _offsets[next];
+                var neighbourHeight = _heights[next];
 
                 // Swaps once the dragged element's top rises above the midpoint of the slot above.
                 // The neighbour moves down to sit just below the dragged element. For example,
                 // with slot 0 at top 0 and height 20 and the dragged slot 1 at top 20 and height
                 // 40, a top below 10 moves the neighbour to 40, leaving slot 0 at top 0 with
                 // height 40 and slot 1 at top 40 with height 20.
-                if (offset1 + height1 * 0.5 > _offset)
+                if (neighbourOffset + neighbourHeight * 0.5 > _offset)
                 {
                     var height = _heights[_newIndex];
-                    var newOffset = offset1 + height;
+                    var newOffset = neighbourOffset + height;
 
                     _offsets[_newIndex] = newOffset;
-                    _heights[_newIndex] = height1;
+                    _heights[_newIndex] = neighbourHeight;
                     _heights[next] = height;
 
-                    var element1 = _elements[next];
-                    element1.Arrange(new Rect(new Point(0, newOffset), new Size(ActualWidth, height1)));
-                    _elements[_newIndex] = element1;
+                    var neighbour = _elements[next];
+                    neighbour.Arrange(new Rect(new Point(0, newOffset), new Size(ActualWidth, neighbourHeight)));
+                    _elements[_newIndex] = neighbour;
                     _elements[next] = _element;
 
                     _newIndex = next;
@@ -315,8 +315,8 @@ namespace Lanviza.Controls
             if (_newIndex < _elements.Length - 1)
             {
                 var next = _newIndex + 1;
-                var offset1 = _offsets[next];
-                var height1 = _heights[next];
+                var neighbourOffset = _offsets[next];
+                var neighbourHeight = _heights[next];
                 var height = _heights[_newIndex];
 
                 // Swaps once the dragged element's bottom passes the midpoint of the slot below.
@@ -324,17 +324,17 @@ namespace Lanviza.Controls
                 // set so its bottom stays where the neighbour's bottom was. For example, with the
                 // dragged slot 0 at top 0 and height 40 and slot 1 at top 40 and height 20, a top
                 // past 10 moves the neighbour to top 0, and slot 1 becomes top 20 with height 40.
-                if (offset1 + height1 * 0.5 < _offset + height)
+                if (neighbourOffset + neighbourHeight * 0.5 < _offset + height)
                 {
-                    _heights[_newIndex] = height1;
+                    _heights[_newIndex] = neighbourHeight;
 
-                    var newOffset = offset1 + height1 - height;
+                    var newOffset = neighbourOffset + neighbourHeight - height;
                     _offsets[next] = newOffset;
                     _heights[next] = height;
 
-                    var element1 = _elements[next];
-                    element1.Arrange(new Rect(new Point(0, _offsets[_newIndex]), new Size(ActualWidth, height1)));
-                    _elements[_newIndex] = element1;
+                    var neighbour = _elements[next];
+                    neighbour.Arrange(new Rect(new Point(0, _offsets[_newIndex]), new Size(ActualWidth, neighbourHeight)));
+                    _elements[_newIndex] = neighbour;
                     _elements[next] = _element;
 
                     _newIndex = next;
