@@ -51,7 +51,7 @@ namespace Lanviza.Controls
                 _gradientImage = null;
                 return;
             }
-            var width = Math.Min((1<<16)-1, (int)RenderSize.Width);
+            var width = Math.Min(ushort.MaxValue, (int)RenderSize.Width);
             if (width < 2)
             {
                 return;
