@@ -38,7 +38,7 @@ namespace Lanviza.Controls
                     break;
             }
 
-            var infiniteMeasured = base.MeasureOverride(infiniteConstraint); ;
+            var infiniteMeasured = base.MeasureOverride(infiniteConstraint);
             var measured = base.MeasureOverride(constraint);
 
             var requiredSize = measured;
