@@ -327,7 +327,7 @@ namespace Lanviza.Controls
                 {
                     var itemContent = (FrameworkElement)middleItemTemplate?.LoadContent() ?? new FrameworkElement();
                     itemContent.DataContext = itemsArray[i];
-                    children.Insert(index++, (UIElement)itemContent);
+                    children.Insert(index++, itemContent);
                 }
                 if (newSetup.ItemsCount > 1)
                 {
@@ -335,7 +335,7 @@ namespace Lanviza.Controls
                     // footer closes the strip.
                     var lastItemContent = (FrameworkElement)(newSetup.HasFooter ? middleItemTemplate : lastItemTemplate)?.LoadContent() ?? new FrameworkElement();
                     lastItemContent.DataContext = itemsArray[newSetup.ItemsCount - 1];
-                    children.Insert(index, (UIElement)lastItemContent);
+                    children.Insert(index, lastItemContent);
                 }
             }
             // The setup is stored only after every insert, so the next update removes exactly what
