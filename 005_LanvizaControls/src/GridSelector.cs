@@ -29,10 +29,8 @@ namespace Lanviza.Controls
         private static void OnSelectedSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             var size = ((int Rows, int Columns))e.NewValue;
-            var rows = size.Rows;
-            var columns = size.Columns;
 
-            ((GridSelector) o).SelectSize(rows, columns);
+            ((GridSelector) o).SelectSize(size.Rows, size.Columns);
         }
 
         public static readonly DependencyProperty RowsProperty =
@@ -145,9 +143,7 @@ namespace Lanviza.Controls
             (sender as ToggleButton).IsChecked = true;
 
             var tag = ((int Row, int Column))((ToggleButton) sender).Tag;
-            var rows = tag.Row;
-            var columns = tag.Column;
-            SelectedSize = (rows, columns);
+            SelectedSize = (tag.Row, tag.Column);
         }
 
         private void SetRowsAndColumns(UniformGrid grid, int rows, int columns)
