@@ -56,16 +56,12 @@ namespace Lanviza.Controls
         {
             base.OnRender(drawingContext);
 
-            var size = RenderSize;
-            var values = Heights;
-            var stockPen = LineWidth;
-
             var margin = Space;
 
-            var lineWidth = stockPen;
+            var lineWidth = LineWidth;
 
-            var heights = values;
-            var actualSize = size;
+            var heights = Heights;
+            var actualSize = RenderSize;
 
             // Nothing is drawn for null or empty Heights, or before the element has a size.
             if (heights == null || heights.Length == 0 || actualSize.IsEmpty)
@@ -78,7 +74,7 @@ namespace Lanviza.Controls
             var maxHeight = heights.Max();
 
             // The pen is rebuilt on every render from the current LineColor and LineWidth.
-            var penBrush = new Pen(LineColor, lineWidth);
+            var pen = new Pen(LineColor, lineWidth);
 
             for (int i = 0; i < heights.Length; i++)
             {
@@ -86,7 +82,7 @@ namespace Lanviza.Controls
                 // Lines start at the bottom edge and rise by Height × value / max. For example, a
                 // height of 100 with value 3 and max 6 puts the top at y = 50.
                 drawingContext.DrawLine(
-                    penBrush,
+                    pen,
                     new Point(x, actualSize.Height),
                     new Point(x, actualSize.Height - actualSize.Height * heights[i] / maxHeight));
             }
