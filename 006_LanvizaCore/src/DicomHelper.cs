@@ -51,7 +51,7 @@ namespace Lanviza.Core
         /// Truncates to 16 characters before removing disallowed characters, so the result can be
         /// shorter than 16.
         /// </summary>
-        public static CodeString FormatCodeString(string value) => (CodeString)FormatDicomString(value, 16, "[^A-Za-z0-9_ ]")?.ToUpper();
+        public static CodeString FormatCodeString(string value) => FormatDicomString(value, 16, "[^A-Za-z0-9_ ]")?.ToUpper();
 
         public static string FormatShortString(string value) => FormatDicomString(value, 16);
 
@@ -89,6 +89,6 @@ namespace Lanviza.Core
         /// Uses the invariant culture so the decimal separator is always a dot, as DICOM DS
         /// requires.
         /// </summary>
-        public static string FormatDecimalString(decimal value) => FormatDicomString(value.ToString((IFormatProvider)CultureInfo.InvariantCulture), 16);
+        public static string FormatDecimalString(decimal value) => FormatDicomString(value.ToString(CultureInfo.InvariantCulture), 16);
     }
 }
