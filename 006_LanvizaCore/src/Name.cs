@@ -24,8 +24,7 @@ namespace Lanviza.Core
             // e" and suffix "f".
             if (names.Length > 5)
             {
-                var sentepresent = names.Skip(3).Take(names.Length - 4).ToArray();
-                names[3] = string.Join(" ", sentepresent);
+                names[3] = string.Join(" ", names.Skip(3).Take(names.Length - 4).ToArray());
                 names[4] = names.Last();
             }
 
