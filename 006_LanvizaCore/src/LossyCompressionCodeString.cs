@@ -3,7 +3,7 @@ namespace Lanviza.Core
     /// <summary>
     /// Lossy image compression flag, written as "00" or "01".
     /// </summary>
-    public class LossyCompressionCodeString : Lanviza.Core.CodeString<LossyCompression>
+    public class LossyCompressionCodeString : CodeString<LossyCompression>
     {
         protected internal LossyCompressionCodeString(LossyCompression value) : base(value)
         {

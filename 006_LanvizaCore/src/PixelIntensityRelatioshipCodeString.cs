@@ -5,7 +5,7 @@ namespace Lanviza.Core
     /// <summary>
     /// Pixel intensity relationship written as LIN, LOG or OTHER.
     /// </summary>
-    public class PixelIntensityRelatioshipCodeString : Lanviza.Core.CodeString<PixelIntensityRelationship>
+    public class PixelIntensityRelatioshipCodeString : CodeString<PixelIntensityRelationship>
     {
         public PixelIntensityRelatioshipCodeString(PixelIntensityRelationship value) : base(value)
         {
