@@ -8,7 +8,7 @@ namespace Lanviza.Services
 {
     public class SendingHistoryModel
     {
-        public Nullable<Boolean> IsSent { get; set; }
+        public bool? IsSent { get; set; }
         /// <summary>
         /// Unlike ExposureDate, SendingDate cannot be null and stays DateTime.MinValue until set.
         /// </summary>
