@@ -7,9 +7,9 @@ namespace System.Runtime.CompilerServices
     {
         public readonly int Version;
 
-        public RefSafetyRulesAttribute(int c)
+        public RefSafetyRulesAttribute(int version)
         {
-            Version = c;
+            Version = version;
         }
     }
 }
