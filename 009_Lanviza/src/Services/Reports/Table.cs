@@ -27,7 +27,7 @@ namespace Lanviza.Services.Reports
             RelativeColumnWidths = relativeColumnWidths;
             ColumnsCount = RelativeColumnWidths.Count();
             Rows = rows;
-            IsEmpty = !Rows.Any() || ColumnsCount == 0 || RelativeColumnWidths.All(c => c == 0); ;
+            IsEmpty = !Rows.Any() || ColumnsCount == 0 || RelativeColumnWidths.All(c => c == 0);
         }
 
         /// <summary>
