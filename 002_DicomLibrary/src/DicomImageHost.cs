@@ -40,7 +40,7 @@ namespace DicomLibrary
         public DicomDataset Dataset { get; }
         public DicomPixelData PixelData => _dicomPixelData ?? (_dicomPixelData = DicomPixelData.Create(Dataset));
         public string Comments => Dataset.GetSingleValueOrDefault(DicomTag.ImageComments, string.Empty);
-        public CodeString BodyPart => (CodeString)Dataset.GetSingleValueOrDefault(DicomTag.BodyPartExamined, string.Empty);
+        public CodeString BodyPart => Dataset.GetSingleValueOrDefault(DicomTag.BodyPartExamined, string.Empty);
         public DateTime Created => Dataset.GetDateTime(DicomTag.InstanceCreationDate, DicomTag.InstanceCreationTime);
         public DateTime? ExposureDate => Dataset.Contains(DicomTag.AcquisitionDate)
                                          ? Dataset.GetDateTime(DicomTag.AcquisitionDate, DicomTag.AcquisitionTime) as DateTime?
@@ -87,13 +87,11 @@ namespace DicomLibrary
             // reduced quality.
             if (!IsRawGrayscale())
             {
-                FrozenBitmapSource ret;
-                ret = new FormatConvertedBitmap(
+                return new FormatConvertedBitmap(
                     Image.RenderImage().AsWriteableBitmap(),
                     PixelFormats.Gray16,
                     null,
-                    0).ToFrozen() ;
-                return  ret.SetDpi(ColumnSpacing?.ToDpi() ?? 96, RowSpacing?.ToDpi() ?? 96);
+                    0).ToFrozen().SetDpi(ColumnSpacing?.ToDpi() ?? 96, RowSpacing?.ToDpi() ?? 96);
             }
             return ImageUtils.MakeBitmap(Image.Width, Image.Height, PixelFormats.Gray16, PixelData.GetFrame(0).Data, Image.Width * 2, ColumnSpacing?.ToDpi() ?? 96,
                 RowSpacing?.ToDpi() ?? 96);
