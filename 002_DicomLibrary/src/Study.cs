@@ -11,10 +11,10 @@ namespace DicomLibrary
         public Study(DicomDataset dataset, Encoding encoding)
         {
             _dataset = dataset ?? throw new ArgumentNullException(nameof(dataset));
-            var temp = PersonName.Parse(PatientName, encoding).Value;
-            (PatientLastName, PatientFirstName, PatientMiddleName, PatientNamePrefix, PatientNameSuffix) = (temp.Last, temp.First, temp.Middle, temp.Prefix, temp.Suffix);
-            temp = PersonName.Parse(ResponsiblePersonName, encoding).Value;
-            (ResponsiblePersonLastName, ResponsiblePersonFirstName) = (temp.Last, temp.First);
+            var name = PersonName.Parse(PatientName, encoding).Value;
+            (PatientLastName, PatientFirstName, PatientMiddleName, PatientNamePrefix, PatientNameSuffix) = (name.Last, name.First, name.Middle, name.Prefix, name.Suffix);
+            name = PersonName.Parse(ResponsiblePersonName, encoding).Value;
+            (ResponsiblePersonLastName, ResponsiblePersonFirstName) = (name.Last, name.First);
         }
         public string PatientId => _dataset.GetSingleValueOrDefault<string>(DicomTag.PatientID, string.Empty); //C
         public string PatientName => _dataset.GetSingleValueOrDefault<string>(DicomTag.PatientName, string.Empty); //C
@@ -77,9 +77,9 @@ namespace DicomLibrary
         {
             get
             {
-                string performingPhyisicanName;
-                return _dataset.TryGetSingleValue<string>(DicomTag.PerformingPhysicianName, out performingPhyisicanName)
-                    ? performingPhyisicanName
+                string performingPhysicianName;
+                return _dataset.TryGetSingleValue<string>(DicomTag.PerformingPhysicianName, out performingPhysicianName)
+                    ? performingPhysicianName
                     : GetFirstStepTag(DicomTag.PerformingPhysicianName);
             }
         }
