@@ -42,9 +42,9 @@ namespace DicomLibrary
                 remoteNode.Host, remoteNode.Port,
                 false, localNode.AeTitle, remoteNode.AeTitle);
 
-            var ds = new PrinterInformation();
-            ds.SetEmptyTags();
-            request.Dataset = ds.Dataset;
+            var printerInformation = new PrinterInformation();
+            printerInformation.SetEmptyTags();
+            request.Dataset = printerInformation.Dataset;
 
             await client.AddRequestAsync(request);
 
