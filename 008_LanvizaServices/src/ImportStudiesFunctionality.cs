@@ -190,20 +190,20 @@ namespace Lanviza.Services
             }
             var mapping = GetSimilarMappings(knownMappings, table);
             if (mapping.Length == table.Columns.Count) {
-                return GetFulMappings(table, mapping);
+                return GetFullMappings(table, mapping);
             } else if (mapping.Length > 0) {
                 return GetPartialMappings(table, mapping);
             }
             mapping = GetWeaklySimilarMappings(knownMappings, table);
             if (mapping.Length == table.Columns.Count) {
-                return GetFulMappings(table, mapping);
+                return GetFullMappings(table, mapping);
             } else if (mapping.Length > 0) {
                 return GetPartialMappings(table, mapping);
             }
             return table.Columns.Select(c => new ImportColumnMapping(c.Name, StudyField.None, GetColumnType(c)));
         }
 
-        static IEnumerable<ImportColumnMapping> GetFulMappings(DataFrame table, IEnumerable<ImportColumnMapping> mappings) {
+        static IEnumerable<ImportColumnMapping> GetFullMappings(DataFrame table, IEnumerable<ImportColumnMapping> mappings) {
             return mappings.Zip(table.Columns, (m, c) => GetColumnMapping(c, m)).ToArray();
         }
 

@@ -100,7 +100,7 @@ namespace Lanviza.Services.Utils
             }
             else
             {
-                UpdateWindowLever(dataset, bitRate, item);
+                UpdateWindowLevel(dataset, bitRate, item);
             }
 
             var bitsAllocated = bitRate == 8 ? (ushort)8 : (ushort)16;
@@ -118,7 +118,7 @@ namespace Lanviza.Services.Utils
             return item;
         }
 
-        private static void UpdateWindowLever(DicomDataset dataset, byte bitRate, DicomDataset resultDataset)
+        private static void UpdateWindowLevel(DicomDataset dataset, byte bitRate, DicomDataset resultDataset)
         {
             var windowWidth = dataset.GetSingleValue<double>(DicomTag.WindowWidth);
             var windowCenter = dataset.GetSingleValue<double>(DicomTag.WindowCenter);
