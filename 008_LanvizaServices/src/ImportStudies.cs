@@ -100,8 +100,8 @@ namespace Lanviza.Services
                         importStudy.Study.UserCreatedID = by.ID;
 
                         var savedStudy = await _studies.Add(importStudy.Study).ConfigureAwait(false);
-                        var maxStudyNumber = await _series.Get(savedStudy).ConfigureAwait(false);
-                        int nr = maxStudyNumber.DefaultIfEmpty(new Series()).Max(s => s.Number);
+                        var studySeries = await _series.Get(savedStudy).ConfigureAwait(false);
+                        int nr = studySeries.DefaultIfEmpty(new Series()).Max(s => s.Number);
 
                         serie.StudyId = savedStudy.ID;
                         serie.Number = nr + 1;

@@ -450,10 +450,10 @@ namespace Lanviza.Services.Cloud
                 _cloudFilesRepository.AddUploadedFile(path, startTime, null);
                 var dcmPath = path + DCM_EXTENSION;
                 byte[] bytes = File.ReadAllBytes(File.Exists(dcmPath) ? dcmPath : path);
-                (FirebaseSignInParam signInParam, string remStudyUuid, string remSeriesUid) = await StoreBytes(isMigration, bytes);
-                if (!string.IsNullOrWhiteSpace(remStudyUuid) && !_isReuploading)
+                (FirebaseSignInParam signInParam, string retrieveUrl, string failedSopUid) = await StoreBytes(isMigration, bytes);
+                if (!string.IsNullOrWhiteSpace(retrieveUrl) && !_isReuploading)
                 {
-                    await _galnonixClient.DeleteInstanceInStudy(remStudyUuid, remSeriesUid, signInParam);
+                    await _galnonixClient.DeleteInstanceInStudy(retrieveUrl, failedSopUid, signInParam);
 
                     _studiesToReupload.Add(path);
 
@@ -474,14 +474,14 @@ namespace Lanviza.Services.Cloud
             }
         }
 
-        private async Task<(FirebaseSignInParam signInParam, string remStudyUuid, string remSeriesUid)> StoreBytes(bool isMigration, byte[] bytes)
+        private async Task<(FirebaseSignInParam signInParam, string retrieveUrl, string failedSopUid)> StoreBytes(bool isMigration, byte[] bytes)
         {
             EnsureOrganization();
             _log.LogInformation("Storing to the Cloud");
             FirebaseSignInParam signInParam = _config.Get().SignInParam;
-            (string remStudyUuid, string remSeriesUid) = await _galnonixClient.StoreInstance(bytes, signInParam, isMigration);
+            (string retrieveUrl, string failedSopUid) = await _galnonixClient.StoreInstance(bytes, signInParam, isMigration);
 
-            return (signInParam, remStudyUuid, remSeriesUid);
+            return (signInParam, retrieveUrl, failedSopUid);
         }
 
         private async Task<DicomDataset> AppendAndApplyMetadata(string path, bool isRealtimeSync)

@@ -87,7 +87,7 @@ namespace Lanviza.Services.Utils
             return StorePixelsToDataset(dataset, width, height, greyPixels);
         }
 
-        private static DicomDataset StorePixelsToDataset(DicomDataset dataset, ushort width, ushort height, byte[] greyPixels, byte bitRate = 8)
+        private static DicomDataset StorePixelsToDataset(DicomDataset dataset, ushort width, ushort height, byte[] greyPixels, byte bitDepth = 8)
         {
             var item = dataset ?? new DicomDataset()
                 .Add(DicomTag.Columns, width)
@@ -100,13 +100,13 @@ namespace Lanviza.Services.Utils
             }
             else
             {
-                UpdateWindowLevel(dataset, bitRate, item);
+                UpdateWindowLevel(dataset, bitDepth, item);
             }
 
-            var bitsAllocated = bitRate == 8 ? (ushort)8 : (ushort)16;
+            var bitsAllocated = bitDepth == 8 ? (ushort)8 : (ushort)16;
             item.AddOrUpdate(DicomTag.BitsAllocated, bitsAllocated);
-            item.AddOrUpdate(DicomTag.BitsStored, (ushort)bitRate);
-            item.AddOrUpdate(DicomTag.HighBit, (ushort)(bitRate - 1));
+            item.AddOrUpdate(DicomTag.BitsStored, (ushort)bitDepth);
+            item.AddOrUpdate(DicomTag.HighBit, (ushort)(bitDepth - 1));
             item.AddOrUpdate(DicomTag.PixelRepresentation, (ushort)0);
             item.AddOrUpdate(DicomTag.SamplesPerPixel, (ushort)1);
             item.AddOrUpdate(DicomTag.PhotometricInterpretation, Dicom.Imaging.PhotometricInterpretation.Monochrome2.Value);
@@ -118,12 +118,12 @@ namespace Lanviza.Services.Utils
             return item;
         }
 
-        private static void UpdateWindowLevel(DicomDataset dataset, byte bitRate, DicomDataset resultDataset)
+        private static void UpdateWindowLevel(DicomDataset dataset, byte bitDepth, DicomDataset resultDataset)
         {
             var windowWidth = dataset.GetSingleValue<double>(DicomTag.WindowWidth);
             var windowCenter = dataset.GetSingleValue<double>(DicomTag.WindowCenter);
             var bitsStored = resultDataset.GetSingleValue<ushort>(DicomTag.BitsStored);
-            var k = Math.Pow(2, bitRate - bitsStored);
+            var k = Math.Pow(2, bitDepth - bitsStored);
 
             resultDataset.AddOrUpdate(DicomTag.WindowWidth, windowWidth * k);
             resultDataset.AddOrUpdate(DicomTag.WindowCenter, windowCenter * k);
