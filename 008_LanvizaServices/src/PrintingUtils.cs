@@ -9,11 +9,11 @@ namespace Lanviza.Services
         
         public static (int, int) GetImageSizeForFuji(PrinterFilmSize size, int rows, int columns, PrintOrientation orientation) 
         {
-            var (_width, _height) = GetSupportedImageResolutionForFujiPrinter(size);
+            var (width, height) = GetSupportedImageResolutionForFujiPrinter(size);
             if (orientation == PrintOrientation.Landscape) 
-                (_width, _height) = (_height, _width);
+                (width, height) = (height, width);
 
-            return (_width / columns, _height / rows);
+            return (width / columns, height / rows);
         }
         
         

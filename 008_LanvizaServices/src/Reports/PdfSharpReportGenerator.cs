@@ -174,12 +174,12 @@ namespace Lanviza.Services.Reports
 
 			renderer.PrepareDocument();
 
-			var @area = renderer
+			var area = renderer
 				.GetRenderInfoFromPage(1)[0]
 				.LayoutInfo
 				.ContentArea;
 			
-			return (@area.Width.Centimeter, @area.Height.Centimeter);
+			return (area.Width.Centimeter, area.Height.Centimeter);
 		}
 
 		public static double[] ComputeLengths(
