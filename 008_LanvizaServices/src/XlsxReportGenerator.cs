@@ -88,12 +88,12 @@ namespace Lanviza.Services
 
         private static Row GetRow(uint index, IEnumerable<OpenXmlElement> elements)
         {
-            return new Row(elements) { RowIndex = (UInt32Value)index };
+            return new Row(elements) { RowIndex = index };
         }
 
         private static Row GetRow(uint index, params OpenXmlElement[] elements)
         {
-            return new Row(elements) { RowIndex = (UInt32Value)index };
+            return new Row(elements) { RowIndex = index };
         }
 
         private void AddPage(SheetData sheet, Reports.Page page)

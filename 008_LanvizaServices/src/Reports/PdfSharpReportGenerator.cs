@@ -276,7 +276,7 @@ namespace Lanviza.Services.Reports
 								cell.AddImage("base64:" +
 								              Convert.ToBase64String(image.GetEncodedImage()));
 
-							if ((((Lengths)grid.Rows)[i].Item2 & (LengthType.Fixed | LengthType.Auto)) != 0)
+							if ((grid.Rows[i].Item2 & (LengthType.Fixed | LengthType.Auto)) != 0)
 							{
 								var width0 = cell.Column.Width.Centimeter;
 								var height0 = l;
