@@ -78,9 +78,8 @@ namespace Lanviza.Services
                 var studiesCount = patients.Count();
                 int number = 0;
 
-                foreach (var t in patients.Zip(imports, series))
+                foreach (var (studyPatient, importStudy, serie) in patients.Zip(imports, series))
                 {
-                    var (studyPatient, importStudy, serie) = t;
                     number++;
 
                     var duplicated = await _studies.Get(importStudy.Study.DicomUID, importStudy.Study.AccessionNumber)

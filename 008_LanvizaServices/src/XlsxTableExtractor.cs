@@ -22,9 +22,7 @@ namespace Lanviza.Services
 
         public static IEnumerable<DataFrame> GetTables(WorkbookPart workbook)
         {
-            IEnumerable<WorksheetPart> worksheetParts =
-                workbook.WorksheetParts;
-            foreach (WorksheetPart worksheetPart in worksheetParts)
+            foreach (WorksheetPart worksheetPart in workbook.WorksheetParts)
             {
                 foreach (SheetData sheetData in worksheetPart.Worksheet.Elements<SheetData>())
                 {

@@ -116,8 +116,7 @@ namespace Lanviza.Services.Cloud
 
                     if (retry)
                     {
-                        var token = await _authClient.AccessToken();
-                        _accessToken = token;
+                        _accessToken = await _authClient.AccessToken();
                     }
                     else
                         break;

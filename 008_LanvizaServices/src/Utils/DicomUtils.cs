@@ -390,7 +390,6 @@ namespace Lanviza.Services.Utils
         public static DicomSequence ToDicomItem(this ReferencedSopInstanceSequence sequence, DicomTag tag)
         {
             var result = new DicomSequence(tag);
-            var dicomSequence = result.Items;
 
             var dataset = new DicomDataset(new DicomItem[]
             {
