@@ -60,11 +60,11 @@ namespace Lanviza.Services
                     if (cell.DataType.Value == CellValues.SharedString)
                         value = GetSharedString(cell, workbook);
                     else if (cell.DataType.Value == CellValues.String)
-                        value = cell.CellValue?.Text ?? cell.CellValue?.InnerText ?? null;
+                        value = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
                 }
                 else
                 {
-                    value = cell.CellValue?.Text ?? cell.CellValue?.InnerText ?? null;
+                    value = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
                 }
 
                 if (value != null && !string.IsNullOrWhiteSpace(value))
