@@ -6,7 +6,7 @@ namespace Lanviza.Services.ConfigurationBackups {
         public const string BACKUP_FORMAT = "MM-dd-yy HH-mm-ss";
 
         public static string GetFileName(this ConfigurationBackup backup) {
-            return String.Concat(backup.Timestamp.ToString(BACKUP_FORMAT), ".backup");
+            return String.Concat(backup.Timestamp.ToString(BACKUP_FORMAT), "." + BACKUP_EXTENSION);
         }
 
         public static DateTime ToTimestamp(this string filePath) {
