@@ -78,9 +78,8 @@ namespace Lanviza.Services
                 var studiesCount = patients.Count();
                 int number = 0;
 
-                foreach (var t in patients.Zip(imports, series))
+                foreach (var (studyPatient, importStudy, serie) in patients.Zip(imports, series))
                 {
-                    var (studyPatient, importStudy, serie) = t;
                     number++;
 
                     var duplicated = await _studies.Get(importStudy.Study.DicomUID, importStudy.Study.AccessionNumber)
@@ -100,8 +99,8 @@ namespace Lanviza.Services
                         importStudy.Study.UserCreatedID = by.ID;
 
                         var savedStudy = await _studies.Add(importStudy.Study).ConfigureAwait(false);
-                        var maxStudyNumber = await _series.Get(savedStudy).ConfigureAwait(false);
-                        int nr = maxStudyNumber.DefaultIfEmpty(new Series()).Max(s => s.Number);
+                        var studySeries = await _series.Get(savedStudy).ConfigureAwait(false);
+                        int nr = studySeries.DefaultIfEmpty(new Series()).Max(s => s.Number);
 
                         serie.StudyId = savedStudy.ID;
                         serie.Number = nr + 1;

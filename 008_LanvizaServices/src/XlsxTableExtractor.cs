@@ -22,9 +22,7 @@ namespace Lanviza.Services
 
         public static IEnumerable<DataFrame> GetTables(WorkbookPart workbook)
         {
-            IEnumerable<WorksheetPart> worksheetParts =
-                workbook.WorksheetParts;
-            foreach (WorksheetPart worksheetPart in worksheetParts)
+            foreach (WorksheetPart worksheetPart in workbook.WorksheetParts)
             {
                 foreach (SheetData sheetData in worksheetPart.Worksheet.Elements<SheetData>())
                 {
@@ -62,11 +60,11 @@ namespace Lanviza.Services
                     if (cell.DataType.Value == CellValues.SharedString)
                         value = GetSharedString(cell, workbook);
                     else if (cell.DataType.Value == CellValues.String)
-                        value = cell.CellValue?.Text ?? cell.CellValue?.InnerText ?? null;
+                        value = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
                 }
                 else
                 {
-                    value = cell.CellValue?.Text ?? cell.CellValue?.InnerText ?? null;
+                    value = cell.CellValue?.Text ?? cell.CellValue?.InnerText;
                 }
 
                 if (value != null && !string.IsNullOrWhiteSpace(value))

@@ -174,12 +174,12 @@ namespace Lanviza.Services.Reports
 
 			renderer.PrepareDocument();
 
-			var @area = renderer
+			var area = renderer
 				.GetRenderInfoFromPage(1)[0]
 				.LayoutInfo
 				.ContentArea;
 			
-			return (@area.Width.Centimeter, @area.Height.Centimeter);
+			return (area.Width.Centimeter, area.Height.Centimeter);
 		}
 
 		public static double[] ComputeLengths(
@@ -276,7 +276,7 @@ namespace Lanviza.Services.Reports
 								cell.AddImage("base64:" +
 								              Convert.ToBase64String(image.GetEncodedImage()));
 
-							if ((((Lengths)grid.Rows)[i].Item2 & (LengthType.Fixed | LengthType.Auto)) != 0)
+							if ((grid.Rows[i].Item2 & (LengthType.Fixed | LengthType.Auto)) != 0)
 							{
 								var width0 = cell.Column.Width.Centimeter;
 								var height0 = l;
