@@ -229,9 +229,7 @@ namespace Lanviza.Services.Cloud
             var request = BuildRequest(HttpMethod.Post, content, requestUrl);
 
             _log.LogInformation("Starting send Read request: " + requestUrl);
-            var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-                _accessToken = "";
+            var response = await SendWithToken(request).ConfigureAwait(false);
             var responseStr = await response.Content.ReadAsStringAsync();
             _log.LogInformation("Read response: " + responseStr);
 
@@ -254,6 +252,17 @@ namespace Lanviza.Services.Cloud
             {
                 _accessToken = await _authClient.AccessToken();
             }
+        }
+
+        /// <summary>
+        /// A 401 answer clears the token, so the next EnsureToken fetches a new one.
+        /// </summary>
+        private async Task<HttpResponseMessage> SendWithToken(HttpRequestMessage request)
+        {
+            var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+                _accessToken = "";
+            return response;
         }
 
         public async Task<string> GetTeleRadiologyReport(string studyUUID, string reportId, string reportURI)
@@ -313,9 +322,7 @@ namespace Lanviza.Services.Cloud
             request.Headers.Add(HttpRequestHeader.Authorization.ToString(), "Bearer " + _accessToken);
             _log.LogDebug($"Sending confirmation for notification: {notificationId}");
 
-            var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-                _accessToken = "";
+            var response = await SendWithToken(request).ConfigureAwait(false);
             _log.LogDebug($"Confirmation response: " + await response.Content.ReadAsStringAsync());
             response.EnsureSuccessStatusCode();
         }
@@ -332,9 +339,7 @@ namespace Lanviza.Services.Cloud
             request.Headers.Add(HttpRequestHeader.Authorization.ToString(), "Bearer " + _accessToken);
             _log.LogDebug($"Loading file: {url}");
 
-            var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-                _accessToken = "";
+            var response = await SendWithToken(request).ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
             _log.LogDebug($"File loaded: {url}");
             return await response.Content.ReadAsStringAsync();
@@ -352,9 +357,7 @@ namespace Lanviza.Services.Cloud
 
             _log.LogDebug($"Sending missing notification request: {requestUrl}");
 
-            var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-                _accessToken = "";
+            var response = await SendWithToken(request).ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
             var responseStr = await response.Content.ReadAsStringAsync();
             _log.LogDebug($"Sending missing notification Success. Response: " + responseStr);
